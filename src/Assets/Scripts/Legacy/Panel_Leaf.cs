@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class Panel_Leaf : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+		product1.text = string.Format(Localization.Get("S00130",true),20);
+		product2.text = string.Format(Localization.Get("S00130",true),44);
+		product3.text = string.Format(Localization.Get("S00130",true),120);
+		product4.text = string.Format(Localization.Get("S00130",true),260);
+		product5.text = string.Format(Localization.Get("S00130",true),560);
+		product6.text = string.Format(Localization.Get("S00130",true),1500);
+	}
+
+	public UILabel    product1;
+	public UILabel    product2;
+	public UILabel    product3;
+	public UILabel    product4;
+	public UILabel    product5;
+	public UILabel    product6;
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+using System;
+
+public class Popup_YESNO : Popup_Base 
+{
+	public delegate void Callback(int result);
+
+	protected Popup_YESNO.Callback callback = null;
+	
+	public UILabel label_text;
+
+    [HideInInspector]
+    public UInt64 price;
+
+    [HideInInspector]
+    public bool isSellingItem;
+
+    [HideInInspector]
+    public bool isGold;
+
+    public void Awake()
+    {
+        base.Awake();
+    }
+
+	// Use this for initialization
+	void Start () 
+	{	
+		
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+		
+	}
+	
+	override public void OnOK()
+	{
+        AudioController.Play("se_base_btn");
+        Hide();
+		
+		if( callback != null )
+		{
+			callback(1);
+		}
+	}
+	
+	public void Insert_callback(Popup_YESNO.Callback _callback)
+	{
+		callback = _callback;
+	}
+	
+	override public void OnCancel()
+	{
+		Hide();
+        AudioController.Play("se_base_btn");
+
+        if ( callback != null ){
+			callback(0);
+		}
+	}
+	
+	public void OnHideFinished()
+	{
+		Destroy(gameObject);
+	}
+}
