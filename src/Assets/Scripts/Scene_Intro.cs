@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Prime31;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 public class Scene_Intro : Scene_Base

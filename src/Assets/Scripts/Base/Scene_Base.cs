@@ -242,7 +242,11 @@ public class Scene_Base : MonoBehaviour, EventListener {
 
     public void SavePlayerData()
     {
-       
+        GameManager.Get().tplayer.SaveAdventureInfo();
+        GameManager.Get().tplayer.SaveShopInfo();
+        GameManager.Get().tplayer.SaveAdInfo();
+        GameManager.Get().tplayer.SaveGameInfo();
+        PlayerPrefs.SetString("PAUSE_TIME", UnbiasedTime.Instance.Now().Ticks.ToString());
     }
 
     private object lockObject = new object();

@@ -105,7 +105,7 @@ public class Popup_Book : Popup_Base {
 		p.to = new Vector3(-700, 0, 0);
 		p.onFinished.Add(new EventDelegate(this, "OnHideFinished"));
 		
-		if (ty != null) ty(0);
+		if (callback != null) callback(0);
 	}
 	
 	public void OnHideFinished()

@@ -35,7 +35,7 @@ public class Popup_Coupon : Popup_Base {
 
 	public override void HandleEvent(GameEvent e)
 	{
-		if (e.type == eGameEventType.NETWORK_TCP) {
+		if (e.type == GameEventType.MESSAGE) {
 			som.Packet recvPkt = e.args[0] as som.Packet;
 			if (recvPkt.type == som.Packet.Type.RES_COUPON) {
 				som.CouponResult pkt = Utility.GetExtensible<som.CouponResult>(recvPkt);

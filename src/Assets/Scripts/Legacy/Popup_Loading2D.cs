@@ -35,7 +35,7 @@ public class Popup_Loading2D : Popup_Base {
 	
 	public void StopTime() {
 		TimeSet = false;
-		ty = null;
+		callback = null;
 		OnCancel ();
 	}
 	

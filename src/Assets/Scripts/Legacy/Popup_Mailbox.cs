@@ -91,7 +91,7 @@ public class Popup_Mailbox : Popup_Base {
 
 	public override void HandleEvent (GameEvent e)
 	{
-		if (e.type == eGameEventType.NETWORK_TCP) {
+		if (e.type == GameEventType.MESSAGE) {
 			som.Packet recvPkt = e.args[0] as som.Packet;
 			
 			if (recvPkt.type == som.Packet.Type.RES_LOAD_GIFT_BOX) {

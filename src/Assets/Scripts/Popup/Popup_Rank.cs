@@ -172,7 +172,7 @@ public class Popup_Rank : Popup_Base
 
     public override void HandleEvent(GameEvent e)
     {
-        if (e.type == GameEvent.Type.NETWORK)
+        if (e.type == GameEventType.MESSAGE)
         {
             som.Packet packet = e.args[0] as som.Packet;
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static partial class Layouts
+{
+    static GameObject PopupBook()
+    {
+        return Layout.Popup<Popup_Book>("Popup_Book");
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+
+public class Box_Fabric : MonoBehaviour
+{
+    public UISprite sprite_som1;
+    public UISprite sprite_som2;
+    public UISprite sprite_som3;
+
+    private Action callback;
+
+    public void Insert_callback(Action _callback)
+    {
+        callback = _callback;
+    }
+}

@@ -1,0 +1,5 @@
+public class Popup_shop : Popup_Base
+{
+    public bool goToLeafshop;
+    public bool isUpdate;
+}

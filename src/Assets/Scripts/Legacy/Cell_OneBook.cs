@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Cell_OneBook : MonoBehaviour
+{
+    public UISprite sprite_som;
+    public GameObject obj_locked;
+    public int char_value = -1;
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using UnityEngine;
+
+public class HttpConnection : MonoBehaviour
+{
+    private static HttpConnection instance;
+    private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+    private Queue<som.Packet> answers = new Queue<som.Packet>();
+
+    public static HttpConnection Get()
+    {
+        if (instance == null)
+        {
+            GameObject obj = new GameObject("HttpConnection");
+            DontDestroyOnLoad(obj);
+            instance = obj.AddComponent<HttpConnection>();
+        }
+        return instance;
+    }
+
+    public void SendPacket(som.Packet packet)
+    {
+        string url = Environment.GetEnvironmentVariable("SOM_SERVER");
+        if (string.IsNullOrEmpty(url))
+        {
+            url = "http://localhost:5080/";
+        }
+
+        try
+        {
+            MemoryStream body = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(body, packet);
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+            request.Content = new ByteArrayContent(body.ToArray());
+            HttpResponseMessage response = client.Send(request);
+            response.EnsureSuccessStatusCode();
+            answers.Enqueue(ProtoBuf.Serializer.Deserialize<som.Packet>(response.Content.ReadAsStream()));
+        }
+        catch (Exception e)
+        {
+            Debug.Log(string.Format("{0} failed: {1}", packet.type, e.Message));
+        }
+    }
+
+    void Update()
+    {
+        while (answers.Count > 0)
+        {
+            GameManager.Get().Publish(new GameEvent(GameEventType.MESSAGE, answers.Dequeue()));
+        }
+    }
+}

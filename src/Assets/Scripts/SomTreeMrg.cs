@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SomTreeMrg : MonoBehaviour
+{
+    public void AddSom(bool _isAdd)
+    {
+    }
+}
