@@ -50,6 +50,18 @@ public static class Layout
         return type == typeof(Transform) ? go.transform : Add(go, type, depth);
     }
 
+    static Component Owner(Transform t, Type type)
+    {
+        for (; t != null; t = t.parent)
+        {
+            if (t.gameObject.GetComponent(type) != null)
+            {
+                return t.gameObject.GetComponent(type);
+            }
+        }
+        return null;
+    }
+
     static Component Add(GameObject go, Type type, int depth = 0)
     {
         Component c = go.GetComponent(type) ?? go.AddComponent(type);
@@ -69,7 +81,8 @@ public static class Layout
             }
             else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !f.FieldType.IsAssignableFrom(type))
             {
-                f.SetValue(c, Make(f.FieldType, c.transform, f.Name, depth + 1));
+                Component owner = Owner(go.transform, f.FieldType);
+                f.SetValue(c, owner != null && f.FieldType.Assembly != typeof(GameObject).Assembly ? owner : Make(f.FieldType, c.transform, f.Name, depth + 1));
             }
         }
         return c;

@@ -8,8 +8,8 @@ public static partial class Layouts
         Host.RegisterPrefab("Popups/Popup_Confirm", () => Layout.Popup<Popup_Confirm>("Popup_Confirm"));
         Host.RegisterPrefab("Popups/Popup_YESNO", () => Layout.Popup<Popup_YESNO>("Popup_YESNO"));
         Host.RegisterPrefab("Popups/Popup_Loading2D", () => Layout.Popup<Popup_Loading2D>("Popup_Loading2D"));
-        Host.RegisterPrefab("Popups/Popup_Coupon", () => Layout.Popup<Popup_Coupon>("Popup_Coupon"));
-        Host.RegisterPrefab("Popups/Popup_Option", () => Layout.Popup<Popup_Option>("Popup_Option"));
+        Host.RegisterPrefab("Popups/Popup_Coupon", PopupCoupon);
+        Host.RegisterPrefab("Popups/Popup_Option", PopupOption);
         Host.RegisterPrefab("Popups/Popup_Shop", PopupShop);
         Host.RegisterPrefab("Popups/Popup_Book", PopupBook);
         Host.RegisterPrefab("Popups/Popup_Rank", PopupRank);

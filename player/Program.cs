@@ -13,13 +13,19 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        Start();
+        bool started = false;
         string line;
         while ((line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
             try
             {
+                // the device's network state may be set before the game's first frame
+                if (!started && !line.TrimStart().StartsWith("net "))
+                {
+                    started = true;
+                    Start();
+                }
                 if (!Run(line))
                 {
                     break;
@@ -28,6 +34,13 @@ public static class Program
             catch (Exception e)
             {
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+            }
+            Host.OpenedUrls.ForEach(url => Console.WriteLine("open url: " + url));
+            Host.OpenedUrls.Clear();
+            if (Host.QuitRequested)
+            {
+                Console.WriteLine("the game quit");
+                break;
             }
         }
     }
@@ -83,6 +96,8 @@ public static class Program
                 Application.internetReachability = w[1] == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
                 break;
             case "quit":
+                Host.Focus(false);
+                Host.Frame();
                 return false;
             default:
                 Console.WriteLine("unknown command: " + w[0]);
@@ -95,7 +110,7 @@ public static class Program
     {
         StringBuilder sb = new StringBuilder();
         sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
-        List<string> popups = Active(typeof(Popup_Base)).Select(p => p.GetType().Name).ToList();
+        List<string> popups = Active(typeof(Popup_Base)).OrderBy(p => p.GetComponent<UIPanel>().depth).Select(p => p.GetType().Name).ToList();
         sb.AppendLine("popups: " + string.Join(", ", popups));
         foreach (GameObject go in Host.Objects.Where(o => o.activeInHierarchy))
         {

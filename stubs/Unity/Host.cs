@@ -1,5 +1,4 @@
-// Stand-in for Unity's engine loop (not Unity's code): the host (player or tests) runs simulated frames of 0.02 s,
-// builds registered scenes and prefabs, and sends the messages Unity sends (found by name, most-derived first).
+// Stand-in for Unity's engine loop (not Unity's code): simulated 0.02 s frames run by the host, scenes, prefabs, messages, coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +17,7 @@ namespace UnityEngine
         public static readonly List<string> AnalyticsEvents = new List<string>();
 
         internal static int frames, building, templating;
+        static bool paused;
         internal static string activeScene = "", pendingScene;
         internal static TouchPhase? touch;
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
@@ -48,6 +48,7 @@ namespace UnityEngine
                     Kill(go);
                 }
             }
+            paused = false;
             pendingScene = null;
             activeScene = "";
             pendingDestroy.Clear();
@@ -90,6 +91,10 @@ namespace UnityEngine
         public static void Frame()
         {
             frames++;
+            if (paused)
+            {
+                return;
+            }
             if (pendingScene != null)
             {
                 LoadScene();
@@ -135,6 +140,7 @@ namespace UnityEngine
 
         public static void Focus(bool focus)
         {
+            paused = !focus; // an app out of focus on a phone is paused: time passes, nothing runs
             foreach (MonoBehaviour b in Live())
             {
                 if (b.awoken && b.enabled && b.go.activeInHierarchy)

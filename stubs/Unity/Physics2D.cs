@@ -1,5 +1,4 @@
-// Stand-in for Unity's 2D physics (not Unity's code): after each FixedUpdate, colliders on different active objects whose
-// bounds (world position, size times lossy scale) begin to overlap get OnTriggerEnter2D / OnCollisionEnter2D, both sides.
+// Stand-in for Unity's 2D physics (not Unity's code): colliders whose bounds begin to overlap get OnTriggerEnter2D/OnCollisionEnter2D.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +13,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal override Vector2 Extents => size * 0.5f;
     }
@@ -37,7 +36,7 @@ namespace UnityEngine
                 Vector2 e = Vector2.zero;
                 foreach (Vector2 p in points)
                 {
-                    e = new Vector2(Mathf.Max(e.x, Mathf.Abs(p.x)), Mathf.Max(e.y, Mathf.Abs(p.y)));
+                    e = new Vector2(Math.Max(e.x, Math.Abs(p.x)), Math.Max(e.y, Math.Abs(p.y)));
                 }
                 return e;
             }

@@ -1,5 +1,4 @@
-// Stand-in for Unity's PlayerPrefs, JsonUtility and Resources (not Unity's code): prefs in a JSON file in
-// Application.persistentDataPath, JSON over fields with Newtonsoft.Json, text assets from the program's Resources folder.
+// Stand-in for Unity's PlayerPrefs, JsonUtility and Resources (not Unity's code): a JSON prefs file, Newtonsoft over fields, Resources/ text.
 using System;
 using System.Collections.Generic;
 using System.IO;

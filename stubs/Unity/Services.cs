@@ -1,5 +1,4 @@
-// Stand-in for Unity's device and service APIs (not Unity's code): no ads, no sign-in, no other apps, a 540x960 screen,
-// input given by the host, analytics and opened links recorded in Host.
+// Stand-in for Unity's device and service APIs (not Unity's code): no ads, no sign-in, no other apps; input and records in Host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -145,7 +144,10 @@ namespace UnityEngine
         {
             public bool authenticated => false;
             public string id => "";
+            public void Authenticate(Action<bool> callback) => callback(false);
         }
+
+        public static void ReportScore(long score, string board, Action<bool> callback) => callback(false);
     }
 
     // Each key answers its default unless an environment variable of that name is set; Updated is raised once, the frame after a subscription.
@@ -199,6 +201,7 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         string id { get; }
+        void Authenticate(System.Action<bool> callback);
     }
 }
 
@@ -242,13 +245,6 @@ namespace UnityEngine.UI
 }
 
 namespace UnityEngine.Networking
-{
-    internal static class None
-    {
-    }
-}
-
-namespace UnityEngine.Purchasing
 {
     internal static class None
     {

@@ -20,6 +20,8 @@ namespace UnityEngine
             set { localPosition = parentT is null ? value : value - parentT.position; }
         }
 
+        public Transform GetChild(int index) => children[index];
+
         public Quaternion rotation => parentT is null ? localRotation : parentT.rotation * localRotation;
 
         public void Translate(Vector3 translation) => localPosition += rotation * translation;

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 public class GooglePlayServiceManager
 {
@@ -22,13 +23,20 @@ public class GooglePlayServiceManager
 
     public void Login()
     {
+        Social.localUser.Authenticate((bool success) =>
+        {
+            GameManager.Get().isLoginGPGS = success;
+        });
     }
 
     public void ReportScore(long score, TYPE type)
     {
+        Social.ReportScore(score, type.ToString(), (bool success) => { });
     }
 
+    // Social keeps no saved games: there is never anything to load.
     public void LoadFromCloud(Action<string> callback, SAVE_TYPE type)
     {
+        callback(string.Empty);
     }
 }

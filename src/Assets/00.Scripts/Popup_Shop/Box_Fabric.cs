@@ -1,16 +1,6 @@
-using System;
-using UnityEngine;
-
-public class Box_Fabric : MonoBehaviour
+public class Box_Fabric : Box_Base
 {
     public UISprite sprite_som1;
     public UISprite sprite_som2;
     public UISprite sprite_som3;
-
-    private Action callback;
-
-    public void Insert_callback(Action _callback)
-    {
-        callback = _callback;
-    }
 }

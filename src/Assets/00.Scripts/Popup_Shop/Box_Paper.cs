@@ -1,6 +1,4 @@
-using UnityEngine;
-
-public class Box_Paper : MonoBehaviour
+public class Box_Paper : Box_Base
 {
     public UISprite sprite_som;
     public UILabel label_gold;

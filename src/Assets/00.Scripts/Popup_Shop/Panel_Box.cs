@@ -103,7 +103,7 @@ public class Panel_Box : MonoBehaviour
         System.DateTime nowDt = UnbiasedTime.Instance.Now().ToLocalTime();
         System.DateTime nowDtOnly = new System.DateTime(nowDt.Year, nowDt.Month, nowDt.Day);
         
-        if (nowDtOnly > lastTime)
+        if (nowDtOnly <= lastTime)
         {
             if (GameManager.Get().tplayer.FreeAdCount >= 10)
             {
@@ -238,7 +238,7 @@ public class Panel_Box : MonoBehaviour
             if (rand < 20)
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
+                som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -255,7 +255,7 @@ public class Panel_Box : MonoBehaviour
             else if (rand < 55)
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(3, OneBasketSom.STATE.WORKING);
+                som.MakeBasketSom(3, OneBasketSom.STATE.WORKING, true);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -272,7 +272,7 @@ public class Panel_Box : MonoBehaviour
             else
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(2, OneBasketSom.STATE.WORKING);
+                som.MakeBasketSom(2, OneBasketSom.STATE.WORKING, true);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -312,7 +312,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand2 < 20)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -329,7 +329,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand2 < 55)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(3, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(3, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -346,7 +346,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(2, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(2, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -385,6 +385,7 @@ public class Panel_Box : MonoBehaviour
         Utility.SetActive(boxPaper, true);
 
         GameManager.Get().tplayer.SaveGameInfo();
+        parent.isUpdate = true;
     }
 
     public void OnUnityAD()
@@ -506,7 +507,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 10)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -523,7 +524,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 25)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(7, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(7, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -540,7 +541,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 45)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(6, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(6, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -557,7 +558,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(5, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(5, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -574,7 +575,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -596,6 +597,7 @@ public class Panel_Box : MonoBehaviour
 
             Utility.SetActive(boxFabric, true);
             GameManager.Get().tplayer.SaveGameInfo();
+            parent.isUpdate = true;
         }
     }
 
@@ -625,7 +627,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 3)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(14, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(14, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -642,7 +644,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 8)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(13, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(13, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -659,7 +661,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 15)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(12, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(12, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -676,7 +678,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 30)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(11, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(11, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -693,7 +695,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 50)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(10, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(10, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -710,7 +712,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(9, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(9, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -727,7 +729,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -751,6 +753,7 @@ public class Panel_Box : MonoBehaviour
 
             Utility.SetActive(boxWooden, true);
             GameManager.Get().tplayer.SaveGameInfo();
+            parent.isUpdate = true;
         }
     }
 
@@ -780,7 +783,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 3)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(21, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(21, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -797,7 +800,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 8)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(20, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(20, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -814,7 +817,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 15)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(19, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(19, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -831,7 +834,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 30)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(18, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(18, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -848,7 +851,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 50)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(17, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(17, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -865,7 +868,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(16, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(16, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -882,7 +885,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(15, OneBasketSom.STATE.WORKING);
+                    som.MakeBasketSom(15, OneBasketSom.STATE.WORKING, true);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -907,6 +910,7 @@ public class Panel_Box : MonoBehaviour
             Utility.SetActive(boxMagic, true);
             boxMagic.obj_button.SetActive(false);
             GameManager.Get().tplayer.SaveGameInfo();
+            parent.isUpdate = true;
         }
     }
 }

@@ -13,6 +13,8 @@ public class Scene_Base : MonoBehaviour, EventListener {
     private bool isOpenedShop = false;
     private bool isOpenedBook = false;
     private bool isOpenedOption = false;
+    private bool isOpenedCoupon = false;
+    private bool isOpenedMailbox = false;
 
     public virtual void Awake()
     {
@@ -237,6 +239,34 @@ public class Scene_Base : MonoBehaviour, EventListener {
 			popup.Insert_callback ((int result) => {
 				isOpenedOption = false;
 			});
+        }
+    }
+
+    public void ShowPopupCoupon()
+    {
+        AudioController.Play("se_base_btn");
+        if (!isOpenedCoupon)
+        {
+            isOpenedCoupon = true;
+            Popup_Coupon popup = GameManager.Get().ShowPopup("Popup_Coupon") as Popup_Coupon;
+            popup.Insert_callback((int result) =>
+            {
+                isOpenedCoupon = false;
+            });
+        }
+    }
+
+    public void ShowPopupMailbox()
+    {
+        AudioController.Play("se_base_btn");
+        if (!isOpenedMailbox)
+        {
+            isOpenedMailbox = true;
+            Popup_Mailbox popup = GameManager.Get().ShowPopup("Popup_Mailbox") as Popup_Mailbox;
+            popup.Insert_callback((int result) =>
+            {
+                isOpenedMailbox = false;
+            });
         }
     }
 

@@ -32,6 +32,10 @@ public class HttpConnection : MonoBehaviour
 
         try
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                throw new HttpRequestException("no network");
+            }
             MemoryStream body = new MemoryStream();
             ProtoBuf.Serializer.Serialize(body, packet);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);

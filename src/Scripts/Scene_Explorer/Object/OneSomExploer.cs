@@ -174,7 +174,7 @@ public class OneSomExploer : MonoBehaviour
 				
 				if(transform.localPosition.y < 500 && isResume)
 				{
-					transform.position += Vector3.up * Time.deltaTime;
+					transform.position += Vector3.up * Scene_Explore.Get().UP_GRAVITY * Time.deltaTime;
 				}
 				else
 				{
@@ -205,7 +205,7 @@ public class OneSomExploer : MonoBehaviour
 		}
 		else
 		{
-			MaxHP = CurrentHP = baseInfo.HP;
+			MaxHP = CurrentHP = baseInfo.HP * 2;
 		}
 	}
 	

@@ -95,7 +95,7 @@ public class Cell_Bonus : MonoBehaviour
                 else if (gameObject.tag == "Heart")
                 {
                     AudioController.Play("se_heart");
-                    float offesetHp = Scene_Explore.Get().isDoubleHP ? Scene_Explore.Get().mySom.GetSomHP() * 0.28f : Scene_Explore.Get().mySom.GetSomHP() * 0.14f;
+                    float offesetHp = (Scene_Explore.Get().isDoubleHP ? Scene_Explore.Get().mySom.GetSomHP() * 0.28f : Scene_Explore.Get().mySom.GetSomHP() * 0.14f) * (1 + Scene_Explore.Get().plusHeart);
                     Scene_Explore.Get().mySom.AddHP(offesetHp);
                     gb_type = ObjectPoolMrg.TYPE.HEART;
  

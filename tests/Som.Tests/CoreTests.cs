@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class CoreTests : GameTest
+{
+    [Fact]
+    public void NumberCalcCarriesBorrowsAndShowsTheUnit()
+    {
+        List<int> money = NumberCalc.calcPlus(new List<int> { 0, 950 }, NumberCalc.DIGIT_TYPE.a, 300);
+        Assert.Equal(new[] { 0, 250, 1 }, money);
+        Assert.Equal("1.2c", NumberCalc.displayMoney(money));
+        money = NumberCalc.calcMinus(money, NumberCalc.DIGIT_TYPE.a, 300);
+        Assert.Equal(new[] { 0, 950, 0 }, money);
+        Assert.Equal("0.9c", NumberCalc.displayMoney(money));
+        Assert.True(StatusCode.isSuccess(StatusCode.SUCCESS));
+        Assert.False(StatusCode.isSuccess(-1));
+    }
+
+    [Fact]
+    public void GameManagerLoadsTheThreeTables()
+    {
+        GameManager gm = GameManager.Get();
+        Assert.Equal(Enumerable.Range(1, 30), gm.somInfo.Select(s => s.INDEX));
+        Assert.All(gm.somInfo, s => Assert.True(s.IN_COIN > 0 && s.IN_TIME > 0 && s.HP > 0));
+        Assert.Equal(Enumerable.Range(1, gm.adventureLevel.Count), gm.adventureLevel.Select(a => a.LEVEL));
+        Assert.All(gm.shopInfo.GroupBy(s => s.KEY), g => Assert.Equal(0, g.Min(s => s.LEVEL)));
+        Assert.Equal(12, gm.shopInfo.Select(s => s.KEY).Distinct().Count());
+    }
+
+    [Fact]
+    public void SavedGameInfoLoadsBack()
+    {
+        PlayerState p = Player;
+        p.gold = 500;
+        p.leaf = 9;
+        p.makesom = 2;
+        p.poopspeed = 1;
+        p.myBookInfo[7] = true;
+        OneBasketSom som = new OneBasketSom();
+        som.MakeBasketSom(3, "RECOVER", true);
+        som.SetDeltaRecoverTime(12.5f);
+        p.BasketSom.Add(som);
+        p.SaveGameInfo();
+        GameManager.Get().tplayer = new PlayerState();
+        GameManager.Get().Load_UserData();
+        Assert.Equal((500L, 9L, 2, 1), (Player.gold, Player.leaf, Player.makesom, Player.poopspeed));
+        Assert.True(Player.myBookInfo[7]);
+        Assert.Equal(new[] { "3", "RECOVER", "12.5" }, Player.BasketSom.Single().GetSomData());
+    }
+}
