@@ -124,6 +124,11 @@ public static class Program
             {
                 sb.AppendLine(Path(go.transform) + " [" + sprite.spriteName + "]");
             }
+            SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+            if (renderer != null)
+            {
+                sb.AppendLine(Path(go.transform) + " " + renderer.color);
+            }
         }
         List<string> sounds = AudioController.Played;
         sb.AppendLine("sounds: " + string.Join(", ", sounds.Skip(Math.Max(0, sounds.Count - 5))));

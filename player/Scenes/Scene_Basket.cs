@@ -42,5 +42,32 @@ public static partial class Layouts
             Layout.Make<UISprite>(hand.transform, "hand").spriteName = "tutorial_hand";
             return hand;
         });
+        BasketPanels(scene);
+    }
+
+    // The event box, the free fabric box (each with the box views it opens) and the two cross promotions.
+    static void BasketPanels(Scene_Basket scene)
+    {
+        Panel_BoxEvent boxEvent = Layout.Make<Panel_BoxEvent>(scene, "Panel_BoxEvent");
+        foreach (Component c in new Component[] { boxEvent.label_count, boxEvent.label_timer, boxEvent.label_period, boxEvent.eventBox_ani })
+        {
+            c.transform.SetParent(boxEvent.obj_panel.transform, false);
+        }
+        Panel_FreeFebricBox freeBox = Layout.Make<Panel_FreeFebricBox>(scene, "Panel_FreeFebricBox");
+        foreach (Box_Base view in new Box_Base[] { boxEvent.boxWooden, boxEvent.boxFabric, freeBox.boxWooden, freeBox.boxFabric })
+        {
+            view.gameObject.SetActive(false);
+        }
+        Panel_CrossPromotion cp = Layout.Make<Panel_CrossPromotion>(scene, "Panel_CrossPromotion");
+        cp.gameObject.AddComponent<UIPanel>();
+        cp.transform.localPosition = new Vector3(900, -424, 0);
+        cp.label_text.text = "Monster Defence";
+        My_CrossPromotion my = Layout.Make<My_CrossPromotion>(scene, "My_CrossPromotion");
+        my.transform.localPosition = new Vector3(1000, 374, 0);
+        foreach (GameObject go in new[] { my.obj_offer, my.obj_claim, my.obj_info })
+        {
+            Layout.Make<UISprite>(go.transform, "sprite").spriteName = "cp_" + go.name.Substring(4);
+            go.SetActive(false);
+        }
     }
 }

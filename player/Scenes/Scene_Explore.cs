@@ -76,7 +76,6 @@ public static partial class Layouts
     {
         GameObject go = new GameObject(name);
         go.AddComponent<UISprite>().spriteName = name;
-        go.SetActive(false);
         return go;
     }
 

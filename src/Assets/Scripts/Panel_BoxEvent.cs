@@ -252,7 +252,7 @@ public class Panel_BoxEvent : MonoBehaviour
 			foreach(var som in somList)
 			{
 				Scene_Basket.Get().AddBasketSom(som);
-				GameManager.Get().tplayer.makesom+=1;
+				GameManager.Get().tplayer.totalmadesom+=1;
 			}
 		});
 	}
@@ -393,7 +393,7 @@ public class Panel_BoxEvent : MonoBehaviour
 			foreach(var som in somList)
 			{
 				Scene_Basket.Get().AddBasketSom(som);
-				GameManager.Get().tplayer.makesom += 1;	
+				GameManager.Get().tplayer.totalmadesom += 1;	
 			}
 		});
 	}

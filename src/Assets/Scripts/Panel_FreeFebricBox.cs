@@ -380,7 +380,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 			foreach(var som in somList)
 			{
 				Scene_Basket.Get().AddBasketSom(som);
-				GameManager.Get().tplayer.makesom+=1;
+				GameManager.Get().tplayer.totalmadesom+=1;
 			}
 			
 			GameManager.Get().tplayer.SaveGameInfo();
@@ -521,7 +521,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 			foreach(var som in somList)
 			{
 				Scene_Basket.Get().AddBasketSom(som);
-				GameManager.Get().tplayer.makesom += 1;	
+				GameManager.Get().tplayer.totalmadesom += 1;	
 			}
 		});
 	}

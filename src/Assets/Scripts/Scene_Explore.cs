@@ -72,6 +72,10 @@ public class Scene_Explore : Scene_Base
 
         if (label_counter.gameObject.activeSelf)
         {
+            foreach (Collider2D idle in poolMrg.GetComponentsInChildren<Collider2D>())
+            {
+                idle.gameObject.SetActive(false);
+            }
             counter -= Time.deltaTime;
             label_counter.text = Mathf.CeilToInt(counter).ToString();
             if (counter <= 0f)
@@ -222,6 +226,7 @@ public class Scene_Explore : Scene_Base
     public void ShowScoreBoard()
     {
         enabled = false;
+        popupPause.gameObject.SetActive(false);
         popupScoreBoard.gameObject.SetActive(true);
         popupScoreBoard.OnScoreBoard();
     }

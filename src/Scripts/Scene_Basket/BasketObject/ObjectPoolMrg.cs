@@ -232,7 +232,7 @@ public class ObjectPoolMrg : MonoBehaviour
 		
 		if(_type.Equals(TYPE.BRICK))
 		{
-			UISprite sprite 			= _obj.GetComponentInChildren<UISprite>();
+			UISprite sprite 			= _obj.GetComponentInChildren<UISprite>(true);
 			sprite.MakePixelPerfect();
 			sprite.type					= UIBasicSprite.Type.Tiled;
 			sprite.GetComponent<Cell_Brick>().isMove	= false;

@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class EventTests : GameTest
+{
+    static int Soms => Host.Objects.Count(o => o.GetComponent<OneBasketSom>() != null);
+
+    static void Basket()
+    {
+        SceneManager.LoadScene("Scene_Basket");
+        Run("wait 1.5");
+    }
+
+    [Fact]
+    public void EventBoxGivesSomsEverySixHoursAndHidesAfterTheEvent()
+    {
+        GameManager.Get().myEventData = new EventData();
+        Login();
+        Basket();
+        Run("call Panel_BoxEvent OpenBox", "call Box_Fabric ClickClose", "call Panel_BoxEvent OpenBox");
+        Assert.Equal(3, Soms);
+        Assert.Equal(3, Player.totalmadesom);
+        Assert.Equal(0, Player.makesom);
+        string screen = Program.Show();
+        Assert.Contains("obj_panel/label_count = \"29\"", screen);
+        Assert.Contains("obj_panel/label_timer = \"6hrs\"", screen);
+        GameManager.Get().myEventData.EventEndDate = UnbiasedTime.Instance.Now().ToLocalTime().Ticks.ToString();
+        Basket();
+        Assert.DoesNotContain("Panel_BoxEvent", Program.Show());
+    }
+
+    [Fact]
+    public void FreeFabricBoxOpensAfterTheLoadingTimeoutThenWaitsAnHour()
+    {
+        Login();
+        Basket();
+        Run("call Panel_FreeFebricBox OpenBox", "call Panel_FreeFebricBox OpenBox");
+        Assert.Equal("se_btn_error", AudioController.Played.Last());
+        Assert.Contains("Popup_Loading2D", Program.Show());
+        Run("wait 14.5", "call Box_Fabric ClickClose", "call Panel_FreeFebricBox OpenBox");
+        Assert.Equal("se_btn_error", AudioController.Played.Last());
+        Assert.Equal(3, Soms);
+        Assert.Equal(3, Player.totalmadesom);
+        string screen = Program.Show();
+        Assert.DoesNotContain("Popup_Loading2D", screen);
+        Assert.Contains("Panel_FreeFebricBox/label_timer = \"59:5", screen);
+    }
+
+    [Fact]
+    public void CrossPromotionsOfferTheAppsNotInstalledAndPayFiftyLeafOnce()
+    {
+        Login();
+        Basket();
+        Assert.Equal(new Vector3(131, -424, 0), Program.Find("Panel_CrossPromotion").transform.localPosition);
+        Run("call Panel_CrossPromotion Request");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.is.monsterdefence", Host.OpenedUrls.Single());
+        Assert.Contains("My_CrossPromotion/obj_offer/sprite [cp_offer]", Program.Show());
+        Run("call My_CrossPromotion GetReward", "call Popup_Confirm OnOK", "wait 1", "call My_CrossPromotion GetReward");
+        Basket();
+        Run("call My_CrossPromotion GetReward");
+        Assert.Equal(50, Player.MyLeaf);
+        string screen = Program.Show();
+        Assert.DoesNotContain("Popup_Confirm", screen);
+        Assert.DoesNotContain("cp_offer", screen);
+    }
+
+    [Fact]
+    public void CrossPromotionNotReceivedPaysAHundredLeafOnce()
+    {
+        server.cpInstalled = true;
+        Login();
+        Basket();
+        Assert.Equal(100, Player.MyLeaf);
+        Assert.Contains("Popup_Confirm", Program.Show());
+        Run("call Popup_Confirm OnOK");
+        Basket();
+        Assert.Equal(100, Player.MyLeaf);
+    }
+}
