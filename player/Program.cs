@@ -122,7 +122,7 @@ public static class Program
             UISprite sprite = go.GetComponent<UISprite>();
             if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
             {
-                sb.AppendLine(Path(go.transform) + " [" + sprite.spriteName + "]");
+                sb.AppendLine(Path(go.transform) + " [" + sprite.spriteName + "]" + (sprite.color.Equals(Color.white) ? "" : " " + sprite.color));
             }
             SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
             if (renderer != null)

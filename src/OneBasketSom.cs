@@ -183,7 +183,7 @@ public class OneBasketSom : MonoBehaviour
         MakeBasketSom(_index, state, _onlyInfo);
     }
 
-    public void MakeBasketSom (int _index, STATE _state = STATE.WORKING, bool _onlyInfo = false)
+    public void MakeBasketSom (int _index, STATE _state = STATE.WORKING, bool _onlyInfo = true)
     {
         char_value = _index;
 

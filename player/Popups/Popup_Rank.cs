@@ -12,6 +12,7 @@ public static partial class Layouts
             popup.basic_back = Color.white;
             popup.my_back = Color.yellow;
             Cell_One_Rank row = Layout.Make<Cell_One_Rank>(popup.listView.m_scItemList.transform, "item");
+            row.sprite_back.spriteName = "rank_back";
             row.gameObject.SetActive(false);
             return popup.gameObject;
         });

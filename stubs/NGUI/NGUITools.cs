@@ -1,4 +1,4 @@
-// Stand-in for NGUI's NGUITools (the real plug-in is not available): the helpers the game calls.
+// Stand-in for NGUI's NGUITools (the real plug-in is not available): the calls the game makes.
 using UnityEngine;
 
 public static class NGUITools

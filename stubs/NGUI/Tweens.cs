@@ -4,7 +4,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, PingPong }
 
     public Style style;
     public float delay;
@@ -57,10 +57,6 @@ public abstract class UITweener : MonoBehaviour
         {
             factor = factor > 1f ? 2f - factor : -factor;
             direction = -direction;
-        }
-        else if (style == Style.Loop && factor > 1f)
-        {
-            factor -= 1f;
         }
         bool done = style == Style.Once && (direction > 0f ? factor >= 1f : factor <= 0f);
         factor = System.Math.Clamp(factor, 0f, 1f);

@@ -238,7 +238,7 @@ public class Panel_Box : MonoBehaviour
             if (rand < 20)
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
+                som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -255,7 +255,7 @@ public class Panel_Box : MonoBehaviour
             else if (rand < 55)
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(3, OneBasketSom.STATE.WORKING, true);
+                som.MakeBasketSom(3, OneBasketSom.STATE.WORKING);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -272,7 +272,7 @@ public class Panel_Box : MonoBehaviour
             else
             {
                 OneBasketSom som = new OneBasketSom();
-                som.MakeBasketSom(2, OneBasketSom.STATE.WORKING, true);
+                som.MakeBasketSom(2, OneBasketSom.STATE.WORKING);
                 
                 if (Application.loadedLevelName == "Scene_Basket")
                 {
@@ -312,7 +312,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand2 < 20)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -329,7 +329,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand2 < 55)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(3, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(3, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -346,7 +346,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(2, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(2, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -507,7 +507,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 10)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -524,7 +524,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 25)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(7, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(7, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -541,7 +541,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 45)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(6, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(6, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -558,7 +558,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(5, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(5, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -575,7 +575,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(4, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -627,7 +627,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 3)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(14, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(14, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -644,7 +644,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 8)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(13, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(13, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -661,7 +661,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 15)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(12, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(12, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -678,7 +678,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 30)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(11, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(11, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -695,7 +695,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 50)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(10, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(10, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -712,7 +712,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(9, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(9, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -729,7 +729,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(8, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -783,7 +783,7 @@ public class Panel_Box : MonoBehaviour
                 if (rand < 3)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(21, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(21, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -800,7 +800,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 8)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(20, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(20, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -817,7 +817,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 15)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(19, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(19, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -834,7 +834,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 30)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(18, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(18, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -851,7 +851,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 50)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(17, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(17, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -868,7 +868,7 @@ public class Panel_Box : MonoBehaviour
                 else if (rand < 90)
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(16, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(16, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
@@ -885,7 +885,7 @@ public class Panel_Box : MonoBehaviour
                 else
                 {
                     OneBasketSom som = new OneBasketSom();
-                    som.MakeBasketSom(15, OneBasketSom.STATE.WORKING, true);
+                    som.MakeBasketSom(15, OneBasketSom.STATE.WORKING);
                     
                     if (Application.loadedLevelName == "Scene_Basket")
                     {
