@@ -78,7 +78,7 @@ public class TreeTests : GameTest
     }
 
     [Fact]
-    public void SomsGrownWhileAwayOrInTheBasketAreAddedToTheTree()
+    public void SomsGrownAndGoldEarnedWhileAwayOrInTheBasketAreAdded()
     {
         Login();
         Run("wait 11", "focus false", "wait 120");
@@ -88,5 +88,9 @@ public class TreeTests : GameTest
         Run("call Cell_SOM#0 ClickSom", "call Cell_SOM#1 ClickSom", "call Scene_Tree GoToBasket", "wait 21", "call Scene_Basket GotoTreeScene", "wait 1");
         Assert.Equal(3, Player.treeSomCount);
         Assert.Equal(3, Program.Show().Split('\n').Count(l => l.EndsWith("[som1_]")));
+        long gold = Player.gold;
+        Run("focus false", "wait 120", "focus true", "wait 2");
+        Assert.Contains("popups: Popup_Confirm", Program.Show());
+        Assert.True(Player.gold > gold);
     }
 }
