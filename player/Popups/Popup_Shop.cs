@@ -37,6 +37,7 @@ public static partial class Layouts
         {
             items[i].tag = tags[i];
             items[i].obj_max.SetActive(false);
+            ShopUnder(items[i].label_price, items[i].obj_button);
             Layout.Make<UILabel>(items[i].obj_max.transform, "label").text = "MAX";
         }
         return items;

@@ -9,10 +9,11 @@ public class CoreTests : GameTest
     {
         List<int> money = NumberCalc.calcPlus(new List<int> { 0, 950 }, NumberCalc.DIGIT_TYPE.a, 300);
         Assert.Equal(new[] { 0, 250, 1 }, money);
-        Assert.Equal("1.2c", NumberCalc.displayMoney(money));
+        Assert.Equal("1.2b", NumberCalc.displayMoney(money));
         money = NumberCalc.calcMinus(money, NumberCalc.DIGIT_TYPE.a, 300);
         Assert.Equal(new[] { 0, 950, 0 }, money);
-        Assert.Equal("0.9c", NumberCalc.displayMoney(money));
+        Assert.Equal("0.9b", NumberCalc.displayMoney(money));
+        Assert.Equal("999.0a", NumberCalc.displayMoney(new List<int> { 0, 999 }));
         Assert.True(StatusCode.isSuccess(StatusCode.SUCCESS));
         Assert.False(StatusCode.isSuccess(-1));
     }

@@ -82,7 +82,7 @@ public class ShopTests : GameTest
         Assert.Equal(40500, Player.MyGold);
         string screen = Program.Show();
         Assert.Contains("item0/label_desc = \"9 sec → 8 sec\"", screen);
-        Assert.Contains("item0/label_price = \"500\"", screen);
+        Assert.Contains("item0/obj_button/label_price = \"500\"", screen);
         Assert.Contains("Popup_Shop(Clone)/label_gold = \"40,500\"", screen);
         Run("call Panel_Harvest BuyProduct FasterSom", "call Panel_Harvest BuyProduct FasterSom", "call Panel_Harvest BuyProduct FasterSom", "call Panel_Harvest BuyProduct FasterSom");
         Assert.Equal(5, Player.makesom);
@@ -90,6 +90,7 @@ public class ShopTests : GameTest
         screen = Program.Show();
         Assert.Contains("item0/label_desc = \"5 sec\"", screen);
         Assert.Contains("item0/obj_max/label = \"MAX\"", screen);
+        Assert.DoesNotContain(screen.Split('\n'), l => l.Contains("item0/") && l.Contains("label_price"));
     }
 
     [Fact]
@@ -111,10 +112,15 @@ public class ShopTests : GameTest
     {
         OpenShop();
         Player.AddGold(300);
+        Player.reduceplanedamage = 2;
+        Player.reducebirddamage = 5;
         Run("call Popup_shop ClickAdventureTab", "call Panel_Adventure BuyProduct MoreHeart");
         Assert.Equal(1, Player.heartprobability);
         Assert.Equal(0, Player.MyGold);
-        Assert.Contains("item0/label_desc = \"2% → 4%\"", Program.Show());
+        string screen = Program.Show();
+        Assert.Contains("item0/label_desc = \"2% → 4%\"", screen);
+        Assert.Contains("item3/label_desc = \"10% → 15%\"", screen);
+        Assert.Contains("item4/label_desc = \"30%\"", screen);
         Run("call Panel_Adventure BuyProduct LessBlockDamage");
         Assert.Equal("se_btn_error", AudioController.Played.Last());
         Assert.Equal(0, Player.reduceblockdamage);

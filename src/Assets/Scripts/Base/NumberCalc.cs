@@ -96,7 +96,7 @@ public class NumberCalc
 		int digitIdx = userMoney.Count-1;
         int money = userMoney[digitIdx];
 		int subMoney = 0;
-		string unit = ((DIGIT_TYPE)(digitIdx + 1)).ToString();
+		string unit = ((DIGIT_TYPE)digitIdx).ToString();
 		if (userMoney.Count > 1)
 		{
 			int money2 = userMoney[digitIdx-1];
