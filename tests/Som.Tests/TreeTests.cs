@@ -92,5 +92,16 @@ public class TreeTests : GameTest
         Run("focus false", "wait 120", "focus true", "wait 2");
         Assert.Contains("popups: Popup_Confirm", Program.Show());
         Assert.True(Player.gold > gold);
+
+        // the app closed and started again two minutes later
+        Run("call Cell_SOM#0 ClickSom", "focus false");
+        gold = Player.gold;
+        Host.Reset();
+        PlayerPrefs.SetString("PAUSE_TIME", UnbiasedTime.Instance.Now().AddSeconds(-120).Ticks.ToString());
+        Login();
+        Run("wait 2");
+        Assert.Contains("popups: Popup_Confirm", Program.Show());
+        Assert.True(Player.gold > gold);
+        Assert.Equal(3, Player.treeSomCount);
     }
 }

@@ -54,6 +54,13 @@ public class Scene_Tree : Scene_Base
             somTreeMrg.AddSom(true);
         }
         GameManager.Get().treeSceneTime = 0f;
+
+        // the time away since the app was last left, once after the intro
+        if (GameManager.Get().isreservedPoop)
+        {
+            GameManager.Get().isreservedPoop = false;
+            OnApplicationFocus(true);
+        }
     }
 
     void FixedUpdate()
