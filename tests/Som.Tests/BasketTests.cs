@@ -38,7 +38,9 @@ public class BasketTests : GameTest
         Assert.Contains("\"gold\":5", PlayerPrefs.GetString("USER_DATA"));
         Run("wait 6");
         Assert.Contains("obj_madeSom/label_madeSom = \"1\"", Program.Show());
-        Run("key Escape", "wait 0.1");
+        Run("focus false");
+        Assert.Contains(",RECOVER,48.", PlayerPrefs.GetString("SOM_DATA"));
+        Run("focus true", "key Escape", "wait 0.1");
         Assert.Equal("Scene_Tree", Scene);
     }
 

@@ -26,6 +26,15 @@ public class EventTests : GameTest
         string screen = Program.Show();
         Assert.Contains("obj_panel/label_count = \"29\"", screen);
         Assert.Contains("obj_panel/label_timer = \"6hrs\"", screen);
+
+        // the app left in the basket and started again on the same device
+        Run("focus false");
+        Host.Reset();
+        GameManager.Get().myEventData = new EventData();
+        GameManager.Get().tplayer = new PlayerState();
+        Login();
+        Assert.Equal(29, GameManager.Get().myEventData.openCount);
+        Assert.Equal(3, Player.BasketSom.Count);
         GameManager.Get().myEventData.EventEndDate = UnbiasedTime.Instance.Now().ToLocalTime().Ticks.ToString();
         Basket();
         Assert.DoesNotContain("Panel_BoxEvent", Program.Show());
@@ -43,6 +52,7 @@ public class EventTests : GameTest
         Assert.Equal("se_btn_error", AudioController.Played.Last());
         Assert.Equal(3, Soms);
         Assert.Equal(3, Player.totalmadesom);
+        Assert.Equal(3, PlayerPrefs.GetString("SOM_DATA").Split(':').Length);
         string screen = Program.Show();
         Assert.DoesNotContain("Popup_Loading2D", screen);
         Assert.Contains("Panel_FreeFebricBox/label_timer = \"59:5", screen);

@@ -232,6 +232,7 @@ public class Scene_Basket : Scene_Base
 
         som.SetDeltaRecoverTime(_som.GetDeltaRecoverTimr());
         listSom.Add(som); 
+        SaveSomData();
     }
 
     public void ShowPopupAdventureSelect()

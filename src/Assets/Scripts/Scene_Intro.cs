@@ -256,6 +256,10 @@ public class Scene_Intro : Scene_Base
 						neddSave = true;
 						GameManager.Get().Load_UserData();
 					}
+					else
+					{
+						GameManager.Get().Load_EventData();
+					}
 
 					PlayerPrefs.SetString("USER_PLATFORMID", login.player.platformID);
 

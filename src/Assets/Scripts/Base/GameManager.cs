@@ -311,6 +311,11 @@ public class GameManager : EventPublisher
             }
         }
 
+        Load_EventData();
+    }
+
+    public void Load_EventData()
+    {
         if(isEventOne)
         {
             // 3. 이벤트 데이터 가져오기

@@ -272,6 +272,8 @@ public class Scene_Base : MonoBehaviour, EventListener {
 
     public void SavePlayerData()
     {
+        if (Scene_Basket.Get() != null)
+            Scene_Basket.Get().SaveSomData();
         GameManager.Get().tplayer.SaveAdventureInfo();
         GameManager.Get().tplayer.SaveShopInfo();
         GameManager.Get().tplayer.SaveAdInfo();
