@@ -124,7 +124,7 @@ public class Item_AutoMerge : MonoBehaviour
 
                 Analytics.CustomEvent("RUN_AUTOMERGE", new Dictionary<string, object>()
                 {
-                    { "LEVEL", GameManager.Get().tplayer.poopofftime }
+                    { "LEVEL", GameManager.Get().tplayer.automerge }
                 });
 
                 isActived = true;

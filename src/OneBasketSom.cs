@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.Analytics;
 using DG.Tweening;
 
@@ -40,7 +41,7 @@ public class OneBasketSom : MonoBehaviour
 
         data.Add(char_value.ToString());
         data.Add(state.ToString());
-        data.Add(deltaRecoverTime.ToString());
+        data.Add(deltaRecoverTime.ToString(CultureInfo.InvariantCulture));
 
         return data.ToArray();
     }
@@ -145,7 +146,8 @@ public class OneBasketSom : MonoBehaviour
         {
             int countPoop = (int)(pauseTime / getPoopTime);
 
-            MakePoop(false);
+            for (int i = 0; i < countPoop; i++)
+                MakePoop(false);
         }
     }
     

@@ -23,6 +23,7 @@ namespace GameServer
         public List<long> receivedGiftBoxes = new List<long>();
         public List<string> usedCoupons = new List<string>();
         public bool cpReceived;
+        public LANGUAGE_CODE language;
     }
 
     public class Server
@@ -190,8 +191,9 @@ namespace GameServer
                 player.player.csCode = player.player.platformID.Substring(0, 8).ToUpperInvariant();
                 players.Add(player);
                 Gift(player, WelcomeLeaf, "S00194");
-                Write();
             }
+            player.language = login.languageCode;
+            Write();
             return new LoginResult { status = STATUS.SUCCESS, ad = player.ad, adventure = player.adventure, basket = player.basket, player = player.player, shop = player.shop };
         }
 

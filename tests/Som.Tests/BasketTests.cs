@@ -45,6 +45,16 @@ public class BasketTests : GameTest
     }
 
     [Fact]
+    public void TimeSpentOnTheTreePaysEachPoopIntervalInTheBasket()
+    {
+        Login();
+        Player.BasketSom.Add(Som(1));
+        GameManager.Get().basketSceneTime = 0;
+        Run("wait 31", "call Scene_Tree GoToBasket", "wait 0.1");
+        Assert.Equal(25, Player.gold);
+    }
+
+    [Fact]
     public void DraggingOntoASameLevelSomMergesItAndUnlocksTheBook()
     {
         Login();
@@ -84,6 +94,19 @@ public class BasketTests : GameTest
         Run("wait 6");
         Assert.Equal(5, Soms);
         Assert.Equal(0, Player.deltaAutoMergeTime);
+    }
+
+    [Fact]
+    public void AutoMergeBoughtOnAnEmptyBasketMergesSomsAddedLater()
+    {
+        Login();
+        Player.leaf = 1;
+        Basket();
+        Run("call Item_AutoMerge BuyItem", "call Item_AutoMerge BuyItem", "wait 1");
+        Scene_Basket.Get().AddBasketSom(Som(1));
+        Scene_Basket.Get().AddBasketSom(Som(1));
+        Run("wait 5");
+        Assert.Equal(1, Soms);
     }
 
     [Fact]

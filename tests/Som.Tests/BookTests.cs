@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using GameServer;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,16 @@ public class BookTests : GameTest
     static T Find<T>(string target) where T : Component
     {
         return (T)Program.Find(target);
+    }
+
+    // The server restarted with this many players ahead of the one who logs in next.
+    void Crowd(int count)
+    {
+        server.Stop();
+        string file = Path.Combine(dataDir, "players.json");
+        File.WriteAllText(file, JsonConvert.SerializeObject(Enumerable.Range(1, count).Select(i => { PlayerData p = new PlayerData(); p.player.id = i; return p; })));
+        server = new Server(Environment.GetEnvironmentVariable("SOM_SERVER"), file);
+        server.Start();
     }
 
     [Fact]
@@ -69,6 +81,28 @@ public class BookTests : GameTest
     }
 
     [Fact]
+    public void RankingAsksEachPageOnceAcrossTabs()
+    {
+        Crowd(40);
+        Login();
+        Run("call Scene_Tree GoToBasket", "wait 1", "call Scene_Basket ShowLeaderBoard", "wait 1", "call CUIListView Scroll 30", "wait 0.1");
+        Popup_Rank rank = Find<Popup_Rank>("Popup_Rank");
+        Assert.Equal(41, rank.OnGetItemCount());
+        Run("call Popup_Rank Click_Left_Menu Tab1", "wait 0.1", "call Popup_Rank Click_Left_Menu Tab2", "call CUIListView Scroll 40", "wait 0.1");
+        Assert.Equal(41, rank.OnGetItemCount());
+    }
+
+    [Fact]
+    public void MyDistanceRankPastTenThousandIsAPercentOfAll()
+    {
+        Crowd(10000);
+        Login();
+        Run("call Scene_Tree GoToBasket", "wait 1", "call Scene_Basket ShowLeaderBoard", "wait 1");
+        Run("call Popup_Rank Click_Left_Menu My", "wait 0.1", "call Popup_Rank Click_Left_Menu Tab1", "wait 0.1");
+        Assert.Contains("label_rank = \"100.0%\"", Program.Show());
+    }
+
+    [Fact]
     public void CouponIsCheckedByLengthThenByTheServer()
     {
         server.coupons.Add("ABCDEF123456");
@@ -88,6 +122,8 @@ public class BookTests : GameTest
         Login();
         Run("call Scene_Base ShowPopupMailbox", "wait 1");
         Assert.Equal(Localization.Get("S00194"), Find<Cell_OneMailbox>("Cell_OneMailbox").label_subject.text);
+        Run("net off", "call Cell_OneMailbox OnReceive", "wait 0.5", "net on");
+        Assert.DoesNotContain("Popup_Loading2D", Program.Show());
         Run("call Cell_OneMailbox OnReceive", "wait 0.5", "call Cell_OneMailbox OnReceive", "wait 0.5");
         Assert.Equal(30, Player.leaf);
         Run("call Popup_Mailbox OnCancel", "wait 1", "call Scene_Base ShowPopupMailbox", "wait 1");

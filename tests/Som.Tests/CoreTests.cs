@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -14,6 +16,7 @@ public class CoreTests : GameTest
         Assert.Equal(new[] { 0, 950, 0 }, money);
         Assert.Equal("0.9b", NumberCalc.displayMoney(money));
         Assert.Equal("999.0a", NumberCalc.displayMoney(new List<int> { 0, 999 }));
+        Assert.Equal(new[] { 0, 800, 3 }, NumberCalc.calcMinus(new List<int> { 0, 500, 5 }, NumberCalc.DIGIT_TYPE.a, 1700));
         Assert.True(StatusCode.isSuccess(StatusCode.SUCCESS));
         Assert.False(StatusCode.isSuccess(-1));
     }
@@ -27,6 +30,19 @@ public class CoreTests : GameTest
         Assert.Equal(Enumerable.Range(1, gm.adventureLevel.Count), gm.adventureLevel.Select(a => a.LEVEL));
         Assert.All(gm.shopInfo.GroupBy(s => s.KEY), g => Assert.Equal(0, g.Min(s => s.LEVEL)));
         Assert.Equal(12, gm.shopInfo.Select(s => s.KEY).Distinct().Count());
+        // a device whose locale writes decimals with a comma reads the same tables
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            GameManager de = (GameManager)Activator.CreateInstance(typeof(GameManager), true);
+            Assert.Equal(gm.shopInfo.Select(s => s.VALUE), de.shopInfo.Select(s => s.VALUE));
+            Assert.Equal(gm.adventureLevel.Select(a => a.LE_SPEED), de.adventureLevel.Select(a => a.LE_SPEED));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

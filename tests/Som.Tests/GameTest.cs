@@ -12,7 +12,7 @@ using Xunit;
 // Each test gets a fresh engine, a data folder of its own and the server stand-in in-process on a free loopback port.
 public abstract class GameTest : IDisposable
 {
-    protected readonly Server server;
+    protected Server server;
     protected readonly string dataDir;
 
     protected GameTest()

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameServer;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +25,22 @@ public class StartTests : GameTest
         Assert.False(string.IsNullOrEmpty(Player.platformID));
         Assert.Equal(Player.platformID.Substring(0, 8).ToUpperInvariant(), Player.csCode);
         Assert.Equal(Player.platformID, PlayerPrefs.GetString("USER_PLATFORMID"));
+    }
+
+    [Fact]
+    public void AThaiDeviceLogsInWithTheThaiLanguageCode()
+    {
+        Environment.SetEnvironmentVariable("SOM_LANGUAGE", "Thai");
+        try
+        {
+            Login();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SOM_LANGUAGE", null);
+        }
+        PlayerData me = JsonConvert.DeserializeObject<List<PlayerData>>(File.ReadAllText(Path.Combine(dataDir, "players.json"))).Single();
+        Assert.Equal("LC_THAI", me.language.ToString());
     }
 
     [Theory]

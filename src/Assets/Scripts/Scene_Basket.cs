@@ -133,12 +133,16 @@ public class Scene_Basket : Scene_Base
         }
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             GotoTreeScene();
         }
+    }
+
+    private void FixedUpdate()
+    {
         if (listSom.Count > GameManager.Get().tplayer.GetMaxBasketCapacity)
         {
             label_som_capacity.text = string.Format("[FF0000]{0}[-]/{1}", listSom.Count, GameManager.Get().tplayer.GetMaxBasketCapacity);
@@ -361,7 +365,7 @@ public class Scene_Basket : Scene_Base
 
             //listSom에서 하나씩 뺀다
             OneBasketSom one = PopSomFromList();
-            if (listSom.Count == 1)
+            if (listSom.Count <= 1)
             {
                 isEnd = true;
             }
@@ -431,7 +435,7 @@ public class Scene_Basket : Scene_Base
             return listSom[_index];
         }
 
-        return listSom[0];
+        return listSom.Count > 0 ? listSom[0] : null;
     }
 
     void ActionSunShine(GameObject _obj, float _time)

@@ -336,7 +336,7 @@ public class Scene_Intro : Scene_Base
 		{
 			login.languageCode = som.LANGUAGE_CODE.LC_JAPANESE;
 		}
-		else if(GameManager.Get().tplayer.Language == 4)
+		else if(GameManager.Get().tplayer.Language == 2)
 		{
 			login.languageCode = som.LANGUAGE_CODE.LC_THAI;
 		}

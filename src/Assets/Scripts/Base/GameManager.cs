@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml.Serialization;
 
@@ -198,12 +199,12 @@ public class GameManager : EventPublisher
             si.ID = d["ID"].ToString();
             si.NAME = d["NAME"].ToString();
             si.DESC = d["DESC"].ToString();
-            si.IN_TIME = float.Parse(d["IN_TIME"].ToString());
+            si.IN_TIME = float.Parse(d["IN_TIME"].ToString(), CultureInfo.InvariantCulture);
             si.IN_COIN = long.Parse(d["IN_COIN"].ToString());
-            si.OUT_TIME = float.Parse(d["OUT_TIME"].ToString());
+            si.OUT_TIME = float.Parse(d["OUT_TIME"].ToString(), CultureInfo.InvariantCulture);
             si.OUT_COIN = long.Parse(d["OUT_COIN"].ToString());
             si.HP = int.Parse(d["HP"].ToString());
-            si.RECOVER_TIME = float.Parse(d["RECOVER_TIME"].ToString());
+            si.RECOVER_TIME = float.Parse(d["RECOVER_TIME"].ToString(), CultureInfo.InvariantCulture);
 
             somInfo.Add(si);
         }
@@ -216,7 +217,7 @@ public class GameManager : EventPublisher
         {
             Adventure_level al = new Adventure_level();
             al.LEVEL = int.Parse(d["LEVEL"].ToString());
-            al.SPEED = float.Parse(d["SPEED"].ToString());
+            al.SPEED = float.Parse(d["SPEED"].ToString(), CultureInfo.InvariantCulture);
             al.RANGE = int.Parse(d["RANGE"].ToString());
 
             al.B_EASY = int.Parse(d["B_EASY"].ToString());
@@ -230,9 +231,9 @@ public class GameManager : EventPublisher
             al.CE_HARD = int.Parse(d["CE_HARD"].ToString());
             al.CE_DAMAGE = int.Parse(d["CE_DAMAGE"].ToString());
 
-            al.LE_TIME = float.Parse(d["LE_TIME"].ToString());
+            al.LE_TIME = float.Parse(d["LE_TIME"].ToString(), CultureInfo.InvariantCulture);
             al.LE_CHANCE = int.Parse(d["LE_CHANCE"].ToString());
-            al.LE_SPEED = float.Parse(d["LE_SPEED"].ToString());
+            al.LE_SPEED = float.Parse(d["LE_SPEED"].ToString(), CultureInfo.InvariantCulture);
             al.LE_DAMAGE = int.Parse(d["LE_DAMAGE"].ToString());
 
             al.P_HEART = int.Parse(d["P_HEART"].ToString());
@@ -252,7 +253,7 @@ public class GameManager : EventPublisher
             Shop_info si = new Shop_info();
             si.KEY = d["KEY"].ToString();
             si.LEVEL = int.Parse(d["LEVEL"].ToString());
-            si.VALUE = float.Parse(d["VALUE"].ToString());
+            si.VALUE = float.Parse(d["VALUE"].ToString(), CultureInfo.InvariantCulture);
             si.UNIT = d["UNIT"].ToString();
             si.PRICE = d["PRICE"].ToString();
 
@@ -305,7 +306,7 @@ public class GameManager : EventPublisher
                 {
                     OneBasketSom bs = new OneBasketSom();
                     bs.MakeBasketSom(Int32.Parse(som[0]), som[1], true);
-                    bs.SetDeltaRecoverTime(float.Parse(som[2]));
+                    bs.SetDeltaRecoverTime(float.Parse(som[2], CultureInfo.InvariantCulture));
                     tplayer.BasketSom.Add(bs);
                 }
             }

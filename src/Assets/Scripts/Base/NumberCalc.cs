@@ -72,9 +72,10 @@ public class NumberCalc
 
         if (result < 0)
         {
-            userMoney[digitIdx] = 1000 + result;
+            int borrow = (999 - result) / 1000;
+            userMoney[digitIdx] = borrow * 1000 + result;
             DIGIT_TYPE nextDigitType = (DIGIT_TYPE)(digitIdx+1);
-            userMoney = calcMinus(userMoney, nextDigitType, 1);
+            userMoney = calcMinus(userMoney, nextDigitType, borrow);
         }
         else
         {

@@ -150,7 +150,7 @@ public class Scene_Base : MonoBehaviour, EventListener {
                             double calcTic = poofOffTic<saveTicks ? poofOffTic : saveTicks;
                             if (calcTic < 1)
                             {
-                                break;
+                                continue;
                             }
                             //몇개나 생성될 수 있을까.. 생성값은 포유되지 않는다..
                             int newPoopCnt = (int)(calcTic / (double)poopTic);

@@ -10,6 +10,7 @@ public class HttpConnection : MonoBehaviour
     private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
     private Queue<som.Packet> answers = new Queue<som.Packet>();
+    private bool failed = false;
 
     public static HttpConnection Get()
     {
@@ -38,20 +39,28 @@ public class HttpConnection : MonoBehaviour
             }
             MemoryStream body = new MemoryStream();
             ProtoBuf.Serializer.Serialize(body, packet);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+            using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
             request.Content = new ByteArrayContent(body.ToArray());
-            HttpResponseMessage response = client.Send(request);
+            using HttpResponseMessage response = client.Send(request);
             response.EnsureSuccessStatusCode();
-            answers.Enqueue(ProtoBuf.Serializer.Deserialize<som.Packet>(response.Content.ReadAsStream()));
+            using Stream stream = response.Content.ReadAsStream();
+            answers.Enqueue(ProtoBuf.Serializer.Deserialize<som.Packet>(stream));
         }
         catch (Exception e)
         {
             Debug.Log(string.Format("{0} failed: {1}", packet.type, e.Message));
+            failed = true;
         }
     }
 
+    // A request that failed gets no answer: the screen locked for it is released.
     void Update()
     {
+        if (failed)
+        {
+            failed = false;
+            GameManager.Get().UnlockScreen();
+        }
         while (answers.Count > 0)
         {
             GameManager.Get().Publish(new GameEvent(GameEventType.MESSAGE, answers.Dequeue()));

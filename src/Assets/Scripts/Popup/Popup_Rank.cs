@@ -217,6 +217,7 @@ public class Popup_Rank : Popup_Base
                 }
                 else if (result.type == RANKING_TYPE.RANKING_TYPE_MY_WAVELEVEL)
                 {
+                    waveTotal = result.totalCount;
                     if (result.rankList.Count > 0)
                     {
                         if (myWaveRanking.Count == 0)
@@ -229,6 +230,7 @@ public class Popup_Rank : Popup_Base
                 }
                 else if (result.type == RANKING_TYPE.RANKING_TYPE_MY_MADE_SOM)
                 {
+                    madeTotal = result.totalCount;
                     if (result.rankList.Count > 0)
                     {
                         if (myMadeRanking.Count == 0)
@@ -248,7 +250,6 @@ public class Popup_Rank : Popup_Base
     {
         if (current_menu == MENU.TOTAL_RANK)
         {
-            CurrentPageNum_made = CurrentPageNum_wave = 1;
             listView.Reset();
             listView.SetFocus(0);
         }
