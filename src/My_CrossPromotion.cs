@@ -88,9 +88,9 @@ public class My_CrossPromotion : MonoBehaviour
 
     public bool IsAppInstalled (string bundleID)
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+        using AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
         AndroidJavaObject launchIntent = null;
         try
         {
@@ -102,6 +102,7 @@ public class My_CrossPromotion : MonoBehaviour
 
         if (launchIntent == null)
             return false;
+        launchIntent.Dispose();
         return true;
     }
 }

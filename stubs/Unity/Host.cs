@@ -63,6 +63,8 @@ namespace UnityEngine
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Random.Reseed();
             RemoteSettings.Clear();
+            AdColony.Ads.Clear();
+            Advertisements.Advertisement.Ready = false;
             PlayerPrefs.Forget();
             Physics2D.Clear();
         }

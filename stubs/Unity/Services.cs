@@ -118,7 +118,7 @@ namespace UnityEngine
     }
 
     // Plays the Android device of a player with no other app installed: every lookup that names a package answers null.
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -126,6 +126,9 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args) => args.Length == 0 ? GetStatic<T>(methodName) : default;
         public T GetStatic<T>(string fieldName) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(fieldName) : default;
+        public void Dispose()
+        {
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -228,10 +231,12 @@ namespace UnityEngine.Advertisements
         public Action<ShowResult> resultCallback;
     }
 
-    // No ad network here: nothing is ever ready, and a shown ad fails.
+    // No ad network here: nothing is ready (unless a test sets Ready), and a shown ad fails.
     public static class Advertisement
     {
-        public static bool IsReady(string placementId = null) => false;
+        public static bool Ready;
+
+        public static bool IsReady(string placementId = null) => Ready;
         public static void Show(string placementId = null, ShowOptions showOptions = null) => showOptions?.resultCallback?.Invoke(ShowResult.Failed);
     }
 }

@@ -59,6 +59,30 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void FreeFabricBoxShowsAFilledAdOnceAndOpensAgainAfterAFailedVideo()
+    {
+        Login();
+        Basket();
+        Basket();
+        Run("call Panel_FreeFebricBox OpenBox", "wait 2");
+        AdColony.Ads.Fill();
+        Run("wait 13");
+        Assert.DoesNotContain("boxFabric", Program.Show());
+        AdColony.Ads.GrantReward();
+        Run("call Box_Fabric ClickClose");
+        Assert.Equal(3, Soms);
+        Assert.Single(Host.AnalyticsEvents, "FREE_FEBRICBOX");
+        // an hour later the used ad is not shown again: the loading popup gives the box
+        Player.lastFreeFebricBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().AddMinutes(-61).Ticks.ToString();
+        Run("focus false", "focus true", "call Panel_FreeFebricBox OpenBox", "wait 14.5", "call Box_Fabric ClickClose");
+        Assert.Equal(6, Soms);
+        Player.lastFreeFebricBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().AddMinutes(-61).Ticks.ToString();
+        UnityEngine.Advertisements.Advertisement.Ready = true;
+        Run("focus false", "focus true", "call Panel_FreeFebricBox OpenBox", "wait 1", "call Panel_FreeFebricBox OpenBox");
+        Assert.NotEqual("se_btn_error", AudioController.Played.Last());
+    }
+
+    [Fact]
     public void CrossPromotionsOfferTheAppsNotInstalledAndPayFiftyLeafOnce()
     {
         Login();

@@ -60,6 +60,23 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void FreePaperBoxShowsAFilledAdAfterFourSecondsAndOpensAgainAfterAFailedVideo()
+    {
+        OpenShop();
+        Run("call Popup_shop OnCancel", "wait 1", "call Scene_Base ShowPopupShop", "wait 1");
+        Run("call Panel_Box OpenPaperBox", "wait 2");
+        AdColony.Ads.Fill();
+        Run("wait 13");
+        Assert.Equal(0, Player.FreeAdCount);
+        AdColony.Ads.GrantReward();
+        Assert.Equal(1, Player.FreeAdCount);
+        Player.lastFreePaperBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().AddMinutes(-31).Ticks.ToString();
+        UnityEngine.Advertisements.Advertisement.Ready = true;
+        Run("call Popup_shop OnCancel", "wait 1", "call Scene_Base ShowPopupShop", "wait 1", "call Panel_Box OpenPaperBox", "wait 1", "call Panel_Box OpenPaperBox");
+        Assert.NotEqual("se_btn_error", AudioController.Played.Last());
+    }
+
+    [Fact]
     public void AfterTenFreePaperBoxesTodayThePaperBoxCostsLeafUntilTomorrow()
     {
         Login();

@@ -23,6 +23,9 @@ public class Panel_FreeFebricBox : MonoBehaviour
 	bool IsAdInitialized = false;
 	bool IsAdAvailable = false;
 	InterstitialAd Ad;
+	Action<string, bool, string, int> onRewardGranted;
+	Action<InterstitialAd> onExpiring;
+	Action<InterstitialAd> onRequestInterstitial;
 
 	bool isAlreadyOpenAD = false;
 	Popup_Loading2D Loading;
@@ -36,7 +39,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 		appOptions.AdOrientation = AdOrientationType.AdColonyOrientationAll;
 		string[] zoneIds = {ZoneID};
 		Ads.Configure (AppID, appOptions, zoneIds);
-		Ads.OnRewardGranted += delegate (string arg1, bool arg2, string arg3, int arg4) {
+		onRewardGranted = delegate (string arg1, bool arg2, string arg3, int arg4) {
 			isAlreadyOpenAD = false;
 			if (arg2)
 			{
@@ -47,13 +50,16 @@ public class Panel_FreeFebricBox : MonoBehaviour
 				RefreshTime();
 			}
 		};
-		Ads.OnExpiring += delegate (InterstitialAd ad) {
+		Ads.OnRewardGranted += onRewardGranted;
+		onExpiring = delegate (InterstitialAd ad) {
 			Ads.RequestInterstitialAd(ad.ZoneId, null);
 		};
-		Ads.OnRequestInterstitial += delegate (InterstitialAd ad_) {
+		Ads.OnExpiring += onExpiring;
+		onRequestInterstitial = delegate (InterstitialAd ad_) {
 			Ad = ad_;
 			IsAdAvailable = true;
 		};
+		Ads.OnRequestInterstitial += onRequestInterstitial;
 		
 		AdOptions ad_options = new AdOptions ();
 		ad_options.ShowPrePopup = false;
@@ -61,6 +67,13 @@ public class Panel_FreeFebricBox : MonoBehaviour
 		Ads.RequestInterstitialAd (ZoneID, ad_options);
 		
 		RefreshTime();
+	}
+
+	void OnDestroy()
+	{
+		Ads.OnRewardGranted -= onRewardGranted;
+		Ads.OnExpiring -= onExpiring;
+		Ads.OnRequestInterstitial -= onRequestInterstitial;
 	}
 	
 	void FixedUpdate()
@@ -191,7 +204,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 		while(!Advertisement.IsReady("rewardedVideo") && deltaTime < 4.0f)
 		{
 			yield return new WaitForSeconds (0.5f);
-			deltaTime += Time.deltaTime;
+			deltaTime += 0.5f;
 		}
 		
 		if(Advertisement.IsReady("rewardedVideo"))
@@ -212,7 +225,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 				ad_options.ShowPrePopup = false;
 				ad_options.ShowPostPopup = false;
 				Ads.RequestInterstitialAd (ZoneID, ad_options);
-				deltaTime += Time.deltaTime;
+				deltaTime += 0.5f;
 				yield return new WaitForSeconds (0.5f);
 			}
 
@@ -223,6 +236,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 				}
 
 				Ads.ShowAd (Ad);
+				IsAdAvailable = false;
 			}
 			else
 			{
@@ -230,7 +244,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 				while(!Advertisement.IsReady("video") && deltaTime < 4.0f)
 				{
 					yield return new WaitForSeconds (0.5f);
-					deltaTime += Time.deltaTime;
+					deltaTime += 0.5f;
 				}
 				
 				if(Advertisement.IsReady("video"))
@@ -272,6 +286,9 @@ public class Panel_FreeFebricBox : MonoBehaviour
 			isAlreadyOpenAD = false;
 			GameManager.Get().tplayer.SaveAdInfo();
 			RefreshTime();
+			break;
+		default:
+			isAlreadyOpenAD = false;
 			break;
 		}
 	}

@@ -33,6 +33,9 @@ public class Panel_Box : MonoBehaviour
     bool IsAdInitialized = false;
     bool IsAdAvailable = false;
     InterstitialAd Ad;
+    Action<string, bool, string, int> onRewardGranted;
+    Action<InterstitialAd> onExpiring;
+    Action<InterstitialAd> onRequestInterstitial;
 
     Popup_Loading2D Loading;
 
@@ -45,7 +48,7 @@ public class Panel_Box : MonoBehaviour
         string[] ZoneIds = { ZoneID };
         Ads.Configure(AppID, AppOptions, ZoneIds);
 
-        Ads.OnRewardGranted += (string arg1, bool arg2, string arg3, int arg4) =>
+        onRewardGranted = (string arg1, bool arg2, string arg3, int arg4) =>
         {
             if (arg2)
             {
@@ -55,18 +58,28 @@ public class Panel_Box : MonoBehaviour
                 PaperBox();
             }
         };
+        Ads.OnRewardGranted += onRewardGranted;
         
-        Ads.OnExpiring += ad => Ads.RequestInterstitialAd(ad.ZoneId, null);
-        Ads.OnRequestInterstitial += ad_ =>
+        onExpiring = ad => Ads.RequestInterstitialAd(ad.ZoneId, null);
+        Ads.OnExpiring += onExpiring;
+        onRequestInterstitial = ad_ =>
         {
             Ad = ad_;
             IsAdAvailable = true;
         };
+        Ads.OnRequestInterstitial += onRequestInterstitial;
 
         AdOptions adOptions = new AdOptions();
         adOptions.ShowPrePopup = false;
         adOptions.ShowPostPopup = false;
         Ads.RequestInterstitialAd(ZoneID, adOptions);
+    }
+
+    void OnDestroy()
+    {
+        Ads.OnRewardGranted -= onRewardGranted;
+        Ads.OnExpiring -= onExpiring;
+        Ads.OnRequestInterstitial -= onRequestInterstitial;
     }
 
     void FixedUpdate()
@@ -399,7 +412,7 @@ public class Panel_Box : MonoBehaviour
         while (!Advertisement.IsReady("rewardedVideo") && deltaTime < 4f)
         {
             yield return new WaitForSeconds(0.5f);
-            deltaTime += Time.deltaTime;
+            deltaTime += 0.5f;
         }
 
         if (Advertisement.IsReady("rewardedVideo"))
@@ -422,7 +435,7 @@ public class Panel_Box : MonoBehaviour
                 adOptions.ShowPostPopup = false;
                 Ads.RequestInterstitialAd(ZoneID, adOptions);
 
-                deltaTime += Time.deltaTime;
+                deltaTime += 0.5f;
                 yield return new WaitForSeconds(0.5f);
             }
 
@@ -433,6 +446,7 @@ public class Panel_Box : MonoBehaviour
                     Loading.StopTime();
                 }
                 Ads.ShowAd(Ad);
+                IsAdAvailable = false;
             }
             else
             {
@@ -440,7 +454,7 @@ public class Panel_Box : MonoBehaviour
                 while (!Advertisement.IsReady("video") && deltaTime < 4f)
                 {
                     yield return new WaitForSeconds(0.5f);
-                    deltaTime += Time.deltaTime;
+                    deltaTime += 0.5f;
                 }
 
                 if (Advertisement.IsReady("video"))
@@ -451,13 +465,14 @@ public class Panel_Box : MonoBehaviour
                     }
                     Advertisement.Show("video");
                     GameManager.Get().tplayer.lastFreePaperBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().Ticks.ToString();
-                    RefreshTime();
                     GameManager.Get().tplayer.FreeAdCount++;
+                    RefreshTime();
                     PaperBox();
                 }
-                else
+                else if (IsAdAvailable)
                 {
                     Ads.ShowAd(Ad);
+                    IsAdAvailable = false;
                 }
             }
         }
@@ -475,8 +490,10 @@ public class Panel_Box : MonoBehaviour
                 PaperBox();
                 break;
             case ShowResult.Skipped:
+                canOpenBox = true;
                 break;
             case ShowResult.Failed:
+                canOpenBox = true;
                 break;
         }
     }
