@@ -67,6 +67,35 @@ public class ExploreTests : GameTest
     }
 
     [Fact]
+    public void ACollectedBonusSomGoesBackToItsPool()
+    {
+        Login();
+        Start();
+        Run("wait 5.1");
+        Cell_Bonus som = Touching(ObjectPoolMrg.TYPE.SOM).GetComponent<Cell_Bonus>();
+        som.SetSomLevel(1);
+        som.isMove = true;
+        Run("wait 0.3");
+        ObjectPoolMrg pool = Explore.poolMrg;
+        Assert.Contains(som.gameObject, new[] { pool.PopObject(ObjectPoolMrg.TYPE.SOM), pool.PopObject(ObjectPoolMrg.TYPE.SOM), pool.PopObject(ObjectPoolMrg.TYPE.SOM) });
+    }
+
+    [Fact]
+    public void HpDrainedOverTimeUsesTheResume()
+    {
+        Login();
+        Player.gold = 700;
+        Start();
+        Run("call Popup_StartItem ClickProduct Btn_item3");
+        Explore.mySom.gravity = Vector3.zero; // it hovers: only the drain hurts it
+        Run("wait 5.1");
+        Explore.mySom.AddHP(-199); // 1 HP left for the next drain
+        Run("wait 2");
+        Assert.Equal(OneSomExploer.ACTION_TYPE.RESUME, Explore.mySom.current_state);
+        Assert.Contains("se_hp_burn", Program.Show());
+    }
+
+    [Fact]
     public void StartItemsArePaidForAndASecondTapRefunds()
     {
         Login();

@@ -23,6 +23,9 @@ public class Popup_ScoreBoard : MonoBehaviour {
 	private bool isAlreadyOpenAD = false;
 	
 	private Popup_Loading2D Loading = null;
+	
+	private System.Action<string, bool, string, int> onRewardGranted;
+	private System.Action<AdColony.InterstitialAd> onRequestInterstitial;
 
 	// Use this for initialization
 	void Start () {
@@ -40,7 +43,7 @@ public class Popup_ScoreBoard : MonoBehaviour {
 
 		AdColony.Ads.Configure(AppID, app_options, ads);
 
-		AdColony.Ads.OnRewardGranted += (string reward_name, bool success, string reward_name_ios, int amount) =>
+		onRewardGranted = (string reward_name, bool success, string reward_name_ios, int amount) =>
 		{
 			isAlreadyOpenAD	= false;
 			
@@ -49,12 +52,14 @@ public class Popup_ScoreBoard : MonoBehaviour {
 				MultipleRewardForAD();
 			}
 		};
+		AdColony.Ads.OnRewardGranted += onRewardGranted;
 	
-		AdColony.Ads.OnRequestInterstitial += (ad_) =>
+		onRequestInterstitial = (ad_) =>
 		{
 			Ad = ad_;
 			IsAdAvailable = true;
 		};
+		AdColony.Ads.OnRequestInterstitial += onRequestInterstitial;
 
 		AdColony.AdOptions ad_options = new AdColony.AdOptions();
 		ad_options.ShowPrePopup = false;
@@ -62,6 +67,12 @@ public class Popup_ScoreBoard : MonoBehaviour {
 			
 		AdColony.Ads.RequestInterstitialAd(ZoneID, ad_options);
 	}	
+	
+	void OnDestroy()
+	{
+		AdColony.Ads.OnRewardGranted -= onRewardGranted;
+		AdColony.Ads.OnRequestInterstitial -= onRequestInterstitial;
+	}
 	
 	public void OnScoreBoard()
 	{
@@ -216,7 +227,7 @@ public class Popup_ScoreBoard : MonoBehaviour {
 		while(!Advertisement.IsReady() && deltaTime < 1.0f)
 		{
 			yield return new WaitForSeconds(0.5f);
-			deltaTime += Time.deltaTime;
+			deltaTime += 0.5f;
 		}
 		
 		if(Advertisement.IsReady())
@@ -240,7 +251,7 @@ public class Popup_ScoreBoard : MonoBehaviour {
 		while(!Advertisement.IsReady("rewardedVideo") && deltaTime < 4.0f)
 		{
 			yield return new WaitForSeconds(0.5f);
-			deltaTime += Time.deltaTime;
+			deltaTime += 0.5f;
 		}
 		
 		if(Advertisement.IsReady("rewardedVideo"))
@@ -264,7 +275,7 @@ public class Popup_ScoreBoard : MonoBehaviour {
 				ad_options.ShowPostPopup = false;
 				AdColony.Ads.RequestInterstitialAd(ZoneID, ad_options);
 				
-				deltaTime += Time.deltaTime;
+				deltaTime += 0.5f;
 				
 				yield return new WaitForSeconds(0.5f);
 			}
@@ -284,7 +295,7 @@ public class Popup_ScoreBoard : MonoBehaviour {
 				while(!Advertisement.IsReady("video") && deltaTime < 4.0f)
 				{
 					yield return new WaitForSeconds(0.5f);
-					deltaTime += Time.deltaTime;
+					deltaTime += 0.5f;
 				}
 				
 				if(Advertisement.IsReady("video"))
@@ -298,6 +309,11 @@ public class Popup_ScoreBoard : MonoBehaviour {
 					isAlreadyOpenAD = false;
 					
 					MultipleRewardForAD();
+				}
+				else
+				{
+					// no ad was shown: the loading popup's timer pays
+					yield break;
 				}
 			}
 		}

@@ -228,7 +228,9 @@ public class OneSomExploer : MonoBehaviour
 			
 			if(CurrentHP <= 0.0f)
 			{
-				current_state	= ACTION_TYPE.DEAD;
+				AudioController.Play("se_hp_burn");
+				
+				current_state	= Scene_Explore.Get().isResume ? ACTION_TYPE.RESUME : ACTION_TYPE.DEAD;
 				Scene_Explore.Get().enabled = false;
 				gravity = new Vector3(0.0f, -Scene_Explore.Get().GRAVITY, 0.0f);
 			}

@@ -102,6 +102,7 @@ public class Cell_Bonus : MonoBehaviour
                 }
                 else if (gameObject.tag == "bonus_som")
                 {
+                    gb_type = ObjectPoolMrg.TYPE.SOM;
                     AudioController.Play("se_som_farming");
                     OneBasketSom tmp = new OneBasketSom();
                     tmp.MakeBasketSom(som_level, OneBasketSom.STATE.WORKING, true);

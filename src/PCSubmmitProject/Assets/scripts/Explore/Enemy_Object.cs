@@ -56,6 +56,7 @@ public class Enemy_Object : MonoBehaviour
                     {
                         gb_type = ObjectPoolMrg.TYPE.PLANE;
                     }
+                    didPlaySound = false;
                     Scene_Explore.Get().poolMrg.PushObject(gameObject, gb_type);
                 }
             }
@@ -73,6 +74,7 @@ public class Enemy_Object : MonoBehaviour
                 {
                     gb_type = ObjectPoolMrg.TYPE.PLANE;
                 }
+                didPlaySound = false;
                 Scene_Explore.Get().poolMrg.PushObject(gameObject, gb_type);
             }
         }
@@ -92,6 +94,7 @@ public class Enemy_Object : MonoBehaviour
             {
                 gb_type = ObjectPoolMrg.TYPE.PLANE;
             }
+            didPlaySound = false;
             Scene_Explore.Get().poolMrg.PushObject(gameObject, gb_type);
         }
     }
