@@ -30,6 +30,9 @@ public abstract class GameTest : IDisposable
         Host.Reset();
         Layouts.RegisterAll();
         GameManager.Get().tplayer = new PlayerState();
+        // what the game keeps between scenes does not pass from one test to the next
+        GameManager.Get().treeSceneTime = GameManager.Get().basketSceneTime = 0;
+        GameManager.Get().isWatchAD = false;
     }
 
     protected static PlayerState Player => GameManager.Get().tplayer;

@@ -268,6 +268,8 @@ public class Panel_FreeFebricBox : MonoBehaviour
 				else
 				{
 					isAlreadyOpenAD = false;
+					// no ad was shown: the loading popup's timer opens the box
+					yield break;
 				}
 			}
 		}
