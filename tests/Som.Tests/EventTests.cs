@@ -63,7 +63,7 @@ public class EventTests : GameTest
     {
         Login();
         Basket();
-        Basket();
+        Basket(); // the first basket's panel is gone, and so must be its ad handlers
         Run("call Panel_FreeFebricBox OpenBox", "wait 2");
         AdColony.Ads.Fill();
         Run("wait 13");

@@ -63,7 +63,7 @@ public class ShopTests : GameTest
     public void FreePaperBoxShowsAFilledAdAfterFourSecondsAndOpensAgainAfterAFailedVideo()
     {
         OpenShop();
-        Run("call Popup_shop OnCancel", "wait 1", "call Scene_Base ShowPopupShop", "wait 1");
+        Run("call Popup_shop OnCancel", "wait 1", "call Scene_Base ShowPopupShop", "wait 1"); // the first shop's ad handlers must be gone
         Run("call Panel_Box OpenPaperBox", "wait 2");
         AdColony.Ads.Fill();
         Run("wait 13");
