@@ -10,7 +10,7 @@ public class My_CrossPromotion : MonoBehaviour
     const int index = 79;
 
     const string bundle = "com.tortavia.homepigs";
-    const string AppUrl = "https://play.google.com/store/apps/details?id=com.tortavia.homepigs";
+    const string AppUrl = "https://play.google.com/store/apps/details?id=" + bundle;
 
     const long reward = 50;
 

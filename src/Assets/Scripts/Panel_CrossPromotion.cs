@@ -90,7 +90,7 @@ public class Panel_CrossPromotion : Popup_Base
 
 	public void Request()
 	{
-		string link = string.Format("https://play.google.com/store/apps/details?id={0}", "com.is.monsterdefence");
+		string link = string.Format("https://play.google.com/store/apps/details?id={0}", bundleID);
 		Application.OpenURL(link);
 	}
 

@@ -194,12 +194,12 @@ public class Scene_Intro : Scene_Base
 				// init 완료
 				som.InitResult initResult = Utility.GetExtensible<som.InitResult>(packet);
 
-				if(initResult.common.status == 0)
+				if(initResult.common.status == (int)GAME_STATUS.SERVICE)
 				{
 					// 정상
 					StartCoroutine(LoginProcess());
 				}
-				else if(initResult.common.status == 2)
+				else if(initResult.common.status == (int)GAME_STATUS.MAINTENANCE)
 				{
 					// 점검중
 					var popup = GameManager.Get().ShowPopup("Popup_Confirm") as Popup_Confirm;
@@ -208,7 +208,7 @@ public class Scene_Intro : Scene_Base
 						Application.Quit();
 					});
 				}
-				else if(initResult.common.status == 1)
+				else if(initResult.common.status == (int)GAME_STATUS.UPDATE)
 				{
 					// 최신버전 필요
 					string linkUrl =  initResult.common.androidLink;
