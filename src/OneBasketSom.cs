@@ -246,7 +246,7 @@ public class OneBasketSom : MonoBehaviour
             Tweener tween = sprite_char.transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 1.0f);
             tween.ChangeValues(Vector3.one * 0.9f, Vector3.one, 1.0f);
 
-            GameObject poop = GameObject.Instantiate(sprite_poop.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject poop = GameObject.Instantiate(sprite_poop.gameObject, Vector3.zero, Quaternion.identity);
             poop.transform.parent = this.transform;
             poop.transform.localScale = Vector3.one;
             float w = (float)(sprite_char.width * 0.5);
@@ -256,7 +256,7 @@ public class OneBasketSom : MonoBehaviour
             poop.transform.parent = Scene_Basket.Get().obj_anchor.transform;
             poop.SetActive(true);
 
-            TweenAlpha tp = TweenAlpha.Begin(poop.gameObject, 2.0f, 1.0f, 0.0f);
+            TweenAlpha tp = TweenAlpha.Begin(poop, 2.0f, 1.0f, 0.0f);
             tp.from = 0;
             tp.to = 1;
 
@@ -283,7 +283,7 @@ public class OneBasketSom : MonoBehaviour
         if (char_value == GameManager.Get().somInfo.Count)
             return;
 
-        GameObject fx_obj = GameObject.Instantiate(Scene_Basket.Get().Fx_merge.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject fx_obj = GameObject.Instantiate(Scene_Basket.Get().Fx_merge.gameObject, Vector3.zero, Quaternion.identity);
         fx_obj.transform.parent = this.transform;
         fx_obj.transform.localScale = Vector3.one;
         fx_obj.transform.localPosition = Vector3.zero;
@@ -334,7 +334,7 @@ public class OneBasketSom : MonoBehaviour
 
         
 
-        GameObject newObj = GameObject.Instantiate(Scene_Basket.Get().obj_recoverTime.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject newObj = GameObject.Instantiate(Scene_Basket.Get().obj_recoverTime, Vector3.zero, Quaternion.identity);
 
         newObj.transform.parent = this.transform;
         newObj.transform.localScale = Vector3.one;
@@ -364,7 +364,7 @@ public class OneBasketSom : MonoBehaviour
 
 
 
-        GameObject newObj = GameObject.Instantiate(Scene_Basket.Get().obj_recoverTime.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject newObj = GameObject.Instantiate(Scene_Basket.Get().obj_recoverTime, Vector3.zero, Quaternion.identity);
 
         newObj.transform.parent = this.transform;
         newObj.transform.localScale = Vector3.one;

@@ -154,7 +154,7 @@ public class Cell_SOM : MonoBehaviour
 
 		Vector3 TargetPosition = Scene_Tree.Get().obj_basket.transform.localPosition + new Vector3(UnityEngine.Random.Range(-50, 50), 0, 0);
 
-		GameObject OneSom = (GameObject)GameObject.Instantiate(Scene_Tree.Get().obj_oneSom, Vector3.one, Quaternion.identity);
+		GameObject OneSom = GameObject.Instantiate(Scene_Tree.Get().obj_oneSom, Vector3.one, Quaternion.identity);
 		OneSom.GetComponentInChildren<UISprite>().spriteName = (som_level).ToString();
 		OneSom.transform.parent = transform;
 		OneSom.transform.localPosition = Vector3.zero;
@@ -177,7 +177,7 @@ public class Cell_SOM : MonoBehaviour
 				alreadyClicked = false;
 				AudioController.Play("se_som_basket_goal");
 				Scene_Tree.Get().current_som++;
-				float percent = (float)(Scene_Tree.Get().current_som / (float)GameManager.Get().tplayer.GetMaxBasketCapacity);
+				float percent = Scene_Tree.Get().current_som / (float)GameManager.Get().tplayer.GetMaxBasketCapacity;
 
 				List<GameObject> targetsAnimation = new List<GameObject>();
 				if(percent > 0 && percent < 1)

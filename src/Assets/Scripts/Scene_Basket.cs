@@ -186,7 +186,7 @@ public class Scene_Basket : Scene_Base
 
         foreach (OneBasketSom one in GameManager.Get().tplayer.BasketSom)
         {
-            GameObject obj = Instantiate(obj_OneSom, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = Instantiate(obj_OneSom, Vector3.zero, Quaternion.identity);
             obj.transform.parent = obj_anchor.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(UnityEngine.Random.Range(50f, 400f), UnityEngine.Random.Range(50f, 900f), 0);
@@ -221,7 +221,7 @@ public class Scene_Basket : Scene_Base
 
     public void AddBasketSom(OneBasketSom _som)
     {
-        GameObject obj = Instantiate(obj_OneSom, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(obj_OneSom, Vector3.zero, Quaternion.identity);
         obj.transform.parent = obj_anchor.transform;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = new Vector3(UnityEngine.Random.Range(50f, 400f), UnityEngine.Random.Range(50f, 900f), 0);
@@ -532,7 +532,7 @@ public class Scene_Basket : Scene_Base
             OneBasketSom som1 = som_list[0];
             OneBasketSom som2 = som_list[1];
 
-            GameObject obj = Instantiate(obj_tutorial, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = Instantiate(obj_tutorial, Vector3.zero, Quaternion.identity);
             obj.transform.parent = obj_anchor.transform;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = som1.transform.localPosition;

@@ -24,7 +24,7 @@ public class Scene_Intro : Scene_Base
 	// Use this for initialization
 	void Awake()
 	{
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.runInBackground = true;
 
 		GameManager.Get().AddListener(this);

@@ -153,8 +153,8 @@ public class Scene_Base : MonoBehaviour, EventListener {
                                 continue;
                             }
                             //몇개나 생성될 수 있을까.. 생성값은 포유되지 않는다..
-                            int newPoopCnt = (int)(calcTic / (double)poopTic);
-                            baksetSomPoopGold += (long)newPoopCnt * tbs.GetPoopGold();
+                            int newPoopCnt = (int)(calcTic / poopTic);
+                            baksetSomPoopGold += newPoopCnt * tbs.GetPoopGold();
                         }
                         else if (tbs.state == OneBasketSom.STATE.RECOVER)
                         {

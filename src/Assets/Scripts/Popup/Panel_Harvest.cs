@@ -187,7 +187,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.makesom);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.makesom);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -215,7 +215,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.automerge);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.automerge);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -247,7 +247,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.treelevel);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.treelevel);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -275,7 +275,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.basketcap);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.basketcap);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -303,7 +303,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.poopspeed);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.poopspeed);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -331,7 +331,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)GameManager.Get().tplayer.poopofftime);
+				logEvent.Add ("LEVEL", GameManager.Get().tplayer.poopofftime);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -365,7 +365,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)1);
+				logEvent.Add ("LEVEL", 1);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {
@@ -399,7 +399,7 @@ public class Panel_Harvest : Shop_Base {
 				GameManager.Get().tplayer.SaveShopInfo();
 				
 				Dictionary<string, object> logEvent = new Dictionary<string, object> ();
-				logEvent.Add ("LEVEL", (int)1);
+				logEvent.Add ("LEVEL", 1);
 				Analytics.CustomEvent (_str, logEvent);
 			}
 			else {

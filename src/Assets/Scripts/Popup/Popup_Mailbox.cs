@@ -149,7 +149,7 @@ public class Popup_Mailbox : Popup_Base {
 			obj_reward = obj_gold;
 		}
 		
-		GameObject tmp = (GameObject)GameObject.Instantiate (obj_reward, Vector3.zero, Quaternion.identity);
+		GameObject tmp = GameObject.Instantiate (obj_reward, Vector3.zero, Quaternion.identity);
 		
 
 		if (_target != null)

@@ -84,7 +84,7 @@ public class ObjectPoolMrg : MonoBehaviour
 		
 		for(int i = 0; i < _max; i++)
 		{
-			GameObject obj 			= Instantiate(original, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject obj 			= Instantiate(original, Vector3.zero, Quaternion.identity);
 			obj.transform.parent		= transform;
 			obj.transform.localScale	= Vector3.one;
 			obj.transform.localPosition	= Vector3.zero;

@@ -299,7 +299,7 @@ public class OneSomExploer : MonoBehaviour
 		{
 			if(_coll.gameObject.tag.Equals("Brick"))
 			{
-				int hp = (int)_coll.gameObject.GetComponent<Cell_Brick>().damage - 
+				int hp = _coll.gameObject.GetComponent<Cell_Brick>().damage - 
 				(int)(_coll.gameObject.GetComponent<Cell_Brick>().damage * reduceBlockDamage);
 				CurrentHP -= hp;
 				this.velocity = this.gravity;
