@@ -161,7 +161,6 @@ public class OneBasketSom : MonoBehaviour
         BoxCollider2D box = GetComponent<BoxCollider2D>();
         box.size = new Vector2(sprite_char.width * 0.6f, sprite_char.height * 0.6f);
 
-        string spriteName = char_value < 10 ? "character_0" + char_value.ToString() : "character_" + char_value.ToString();
         Som_info info = GameManager.Get().somInfo.Find(obj => obj.INDEX == char_value);
         baseInfo.Set(info);
         deltaPoopTime = GetPoopTime(true);

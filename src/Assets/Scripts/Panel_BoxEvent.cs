@@ -118,7 +118,7 @@ public class Panel_BoxEvent : MonoBehaviour
 		}
 		
 		label_count.text = GameManager.Get().myEventData.openCount.ToString();
-		canOpenEventBox = span.TotalSeconds <= 0 ? true : false;
+		canOpenEventBox = span.TotalSeconds <= 0;
 		if(canOpenEventBox)
 		{
 			eventBox_ani.SetInteger("show", 0);

@@ -141,7 +141,7 @@ public class Panel_FreeFebricBox : MonoBehaviour
 		}
 		
 		Utility.SetActive(label_timer, true);
-		canWatchAD = span.TotalSeconds <= 0 ? true : false;
+		canWatchAD = span.TotalSeconds <= 0;
 		if(span.TotalSeconds < 0)
 		{
 			label_timer.text = "Free";

@@ -94,15 +94,14 @@ public class Panel_Adventure:Shop_Base
         {
             Shop_info info = GetShopInfo("HEARTPROBABILITY",GameManager.Get().tplayer.heartprobability + 1);
             long price = long.Parse(info.PRICE);
-            long discount_price = price;
 
             long my_money = (info.UNIT == "GOLD") ? my_gold : my_leaf;
-            if(discount_price <= my_money)
+            if(price <= my_money)
             {
                 if(info.UNIT == "GOLD")
-                    GameManager.Get().tplayer.SubGold(discount_price);
+                    GameManager.Get().tplayer.SubGold(price);
                 else
-                    GameManager.Get().tplayer.SubLeaf(discount_price);
+                    GameManager.Get().tplayer.SubLeaf(price);
                 GameManager.Get().tplayer.heartprobability++;
                 AudioController.Play("se_upgrade");
                 UnityEngine.Analytics.Analytics.CustomEvent(_str,new Dictionary<string,object>

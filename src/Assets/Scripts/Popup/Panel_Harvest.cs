@@ -170,8 +170,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("MAKESOM", GameManager.Get().tplayer.makesom+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -198,8 +196,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("AUTOMERGE", GameManager.Get().tplayer.automerge+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 			
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -226,8 +222,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("TREELEVEL", GameManager.Get().tplayer.treelevel+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 			
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -258,8 +252,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("BASKETCAP", GameManager.Get().tplayer.basketcap+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 			
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -286,8 +278,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("POOPSPEED", GameManager.Get().tplayer.poopspeed+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 			
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -314,8 +304,6 @@ public class Panel_Harvest : Shop_Base {
 		{
 			Shop_info info = GetShopInfo("POOPOFFTIME", GameManager.Get().tplayer.poopofftime+1);
 			long price = long.Parse(info.PRICE);
-			if(info.UNIT == "GOLD")
-				price = price;
 			
 			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
 			if(price <= my)
@@ -343,7 +331,6 @@ public class Panel_Harvest : Shop_Base {
 			DateTime now = new DateTime (long.Parse (GameManager.Get ().lastNutrientX4Time));
 			DateTime today = UnbiasedTime.Instance.Now().ToLocalTime();
 			
-			double leftTime = 0;
 			now = now.AddMinutes (10);
 			TimeSpan span = now - today;
 			if(span.TotalSeconds > 0)
@@ -377,7 +364,6 @@ public class Panel_Harvest : Shop_Base {
 			DateTime now = new DateTime (long.Parse (GameManager.Get ().lastNutrientTime));
 			DateTime today = UnbiasedTime.Instance.Now().ToLocalTime();
 			
-			double leftTime = 0;
 			now = now.AddMinutes (10);
 			TimeSpan span = now - today;
 			if(span.TotalSeconds > 0)

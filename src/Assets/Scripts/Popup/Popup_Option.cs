@@ -251,8 +251,7 @@ public class Popup_Option : Popup_Base
 
     public void LoadDataFromCloud()
     {
-        System.Action<string> callback = LoadCloudData;
-        GooglePlayServiceManager.Get().LoadFromCloud(callback, GooglePlayServiceManager.SAVE_TYPE.SOM_Data);
+        GooglePlayServiceManager.Get().LoadFromCloud(LoadCloudData, GooglePlayServiceManager.SAVE_TYPE.SOM_Data);
     }
 
     public void LoadCloudData(string _data)
@@ -332,10 +331,8 @@ public class Popup_Option : Popup_Base
         }
         else
         {
-            string localizedText = "플레이 스토어 계정 정보를 확인하지 못했습니다.";
-
             Popup_Confirm confirmPopup = GameManager.Get().ShowPopup("Popup_Confirm") as Popup_Confirm;
-            confirmPopup.label_text.text = localizedText;
+            confirmPopup.label_text.text = "플레이 스토어 계정 정보를 확인하지 못했습니다.";
             Utility.SetActive(confirmPopup, true);
         }
     }

@@ -166,12 +166,11 @@ public class Panel_Box : MonoBehaviour
 
         obj_freeBox.SetActive(timeSpan.TotalSeconds < 0);
         obj_NotFreeBox.SetActive(timeSpan.TotalSeconds > 0);
-        canOpenBox = timeSpan.TotalSeconds <= 0 ? true : false;
+        canOpenBox = timeSpan.TotalSeconds <= 0;
     }
     
     public void OpenPaperBox()
     {
-        bool _isSellingItem = false;
         if (waitForFreeBox)
         {
             if (GameManager.Get().tplayer.MyLeaf < 3)
@@ -183,8 +182,7 @@ public class Panel_Box : MonoBehaviour
             {
                 GameManager.Get().tplayer.SubLeaf(3);
 
-                _isSellingItem = true;
-                PaperBox(_isSellingItem);
+                PaperBox(true);
             }
         }
         else

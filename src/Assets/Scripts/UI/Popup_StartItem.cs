@@ -134,7 +134,7 @@ public class Popup_StartItem : MonoBehaviour {
 		obj_product2.SetActive(true);
 		obj_product3.SetActive(true);
 
-		Tweener t_asset = obj_asset.transform.DOLocalMoveX (p_asset, 1f);
+		obj_asset.transform.DOLocalMoveX (p_asset, 1f);
 		Tweener t_product1 = obj_product1.transform.DOLocalMoveY (p_product1, 0.3f);
 		t_product1.SetDelay (0.25f);
 		Tweener t_product2 = obj_product2.transform.DOLocalMoveY (p_product2, 0.3f);
@@ -172,7 +172,7 @@ public class Popup_StartItem : MonoBehaviour {
 		}
 
 		canBuy = false;
-		Tweener t_asset = obj_asset.transform.DOLocalMoveX (-500, 1f);
+		obj_asset.transform.DOLocalMoveX (-500, 1f);
 		Tweener t_product1 = obj_product1.transform.DOLocalMoveY (-300, 0.3f);
 		t_product1.SetDelay (0.25f);
 		Tweener t_product2 = obj_product2.transform.DOLocalMoveY (-300, 0.3f);
@@ -208,8 +208,8 @@ public class Popup_StartItem : MonoBehaviour {
 				obj_content1.transform.localPosition = new Vector3(obj_content1.transform.localPosition.x, 0, 0);
 			}
 
-			obj_onclick1.SetActive(temp_y == 0 ? true : false);
-			obj_default1.SetActive(temp_y == 0 ? false : true);
+			obj_onclick1.SetActive(temp_y == 0);
+			obj_default1.SetActive(temp_y != 0);
 
 		}else if(_str == "Btn_item2"){
 			float temp_y = obj_content2.transform.localPosition.y;
@@ -230,8 +230,8 @@ public class Popup_StartItem : MonoBehaviour {
 				obj_content2.transform.localPosition = new Vector3(obj_content2.transform.localPosition.x, 0, 0);
 			}
 
-			obj_onclick2.SetActive(temp_y == 0 ? true : false);
-			obj_default2.SetActive(temp_y == 0 ? false : true);
+			obj_onclick2.SetActive(temp_y == 0);
+			obj_default2.SetActive(temp_y != 0);
 
 		}else if(_str == "Btn_item3"){
 			float temp_y = obj_content3.transform.localPosition.y;
@@ -252,8 +252,8 @@ public class Popup_StartItem : MonoBehaviour {
 				obj_content3.transform.localPosition = new Vector3(obj_content3.transform.localPosition.x, 0, 0);
 			}
 
-			obj_onclick3.SetActive(temp_y == 0 ? true : false);
-			obj_default3.SetActive(temp_y == 0 ? false : true);
+			obj_onclick3.SetActive(temp_y == 0);
+			obj_default3.SetActive(temp_y != 0);
 		}
 	}
 

@@ -373,11 +373,9 @@ public class OneSomExploer : MonoBehaviour
 	
 	public void AddHP(float _hp)
 	{
-		float temp = CurrentHP;
-		
-		if(MaxHP > temp + _hp)
+		if(MaxHP > CurrentHP + _hp)
 		{
-			CurrentHP = temp + _hp;
+			CurrentHP += _hp;
 		}
 		else
 		{
