@@ -36,11 +36,11 @@ public class Cell_SOM : MonoBehaviour
         var tween = sprite_som.transform.DOScale(1.0f, 1.0f);
         tween.ChangeStartValue(Vector3.zero, -1);
 
-        bool torb = false;
+        bool isChristmasDoll = false;
         if(GameManager.Get().isEnableChristmasEvent && _isAdd)
         {
-            int torbProbobility = UnityEngine.Random.Range(1, 101);
-            if(torbProbobility <= GameManager.Get().CHRISTMASTOMB_PROBABILITY)
+            int christmasRoll = UnityEngine.Random.Range(1, 101);
+            if(christmasRoll <= GameManager.Get().CHRISTMASTOMB_PROBABILITY)
             {
 				CoroutineManager.PerformWithDelay(() =>
 				{
@@ -49,11 +49,11 @@ public class Cell_SOM : MonoBehaviour
                 }, 0.32f);
                 
                 som_level = 99;
-                torb = true;
+                isChristmasDoll = true;
             }
         }
 
-       if(!torb)
+       if(!isChristmasDoll)
         {
             if(Scene_Tree.Get().isApplyNutrient)
             {
@@ -100,7 +100,7 @@ public class Cell_SOM : MonoBehaviour
 
 	public void ClickSom()
 	{
-		bool needStack = false;
+		bool isBasketFull = false;
 		
 		Scene_Tree.Get().isFullTree = false;
 
@@ -126,7 +126,7 @@ public class Cell_SOM : MonoBehaviour
 		// 최대 치
 		if(GameManager.Get().tplayer.BasketSom.Count >= GameManager.Get().tplayer.GetMaxBasketCapacity)
 		{
-			needStack = true;
+			isBasketFull = true;
 		}
 
 		if(som_level == 99)
@@ -144,7 +144,7 @@ public class Cell_SOM : MonoBehaviour
 			return;
 		}
 
-		if(needStack == false)
+		if(isBasketFull == false)
 		{
 			OneBasketSom oneSom = new OneBasketSom();
 			oneSom.MakeBasketSom(som_level, OneBasketSom.STATE.WORKING, true);
@@ -171,7 +171,7 @@ public class Cell_SOM : MonoBehaviour
 		Vector3[] wayPoints = new[] { start, center, TargetPosition };
 
 		var tweener = OneSom.transform.DOLocalPath(wayPoints, 2.0f, PathType.Linear, PathMode.Full3D).SetEase(Ease.InQuint);
-		if(needStack == false)
+		if(isBasketFull == false)
 		{
 			tweener.OnComplete(() => {
 				alreadyClicked = false;

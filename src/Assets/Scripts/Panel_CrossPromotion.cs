@@ -44,12 +44,12 @@ public class Panel_CrossPromotion : Popup_Base
 	private void CheckCrossPromotion()
 	{
 		som.Packet packet = new som.Packet();
-		som.CPStatus __cpStatus = new som.CPStatus();
+		som.CPStatus cpStatus = new som.CPStatus();
 
 		packet.type = som.Packet.Type.CP_STATUS;
-		__cpStatus.deviceUID = SystemInfo.deviceUniqueIdentifier;
-		__cpStatus.playerID = GameManager.Get().tplayer.id;
-		Utility.AppendValue(packet, __cpStatus);
+		cpStatus.deviceUID = SystemInfo.deviceUniqueIdentifier;
+		cpStatus.playerID = GameManager.Get().tplayer.id;
+		Utility.AppendValue(packet, cpStatus);
 
 		HttpConnection.Get().SendPacket(packet);
 	}
@@ -97,12 +97,12 @@ public class Panel_CrossPromotion : Popup_Base
 	private void RequestReward()
 	{
 		som.Packet packet = new som.Packet();
-		som.CPStatus __cpStatus = new som.CPStatus();
+		som.CPStatus cpStatus = new som.CPStatus();
 
 		packet.type = som.Packet.Type.CP_STATUS;
-		__cpStatus.deviceUID = SystemInfo.deviceUniqueIdentifier;
-		__cpStatus.playerID = GameManager.Get().tplayer.id;
-		Utility.AppendValue(packet, __cpStatus);
+		cpStatus.deviceUID = SystemInfo.deviceUniqueIdentifier;
+		cpStatus.playerID = GameManager.Get().tplayer.id;
+		Utility.AppendValue(packet, cpStatus);
 
 		HttpConnection.Get().SendPacket(packet);
 	}

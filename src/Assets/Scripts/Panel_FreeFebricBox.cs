@@ -39,9 +39,9 @@ public class Panel_FreeFebricBox : MonoBehaviour
 		appOptions.AdOrientation = AdOrientationType.AdColonyOrientationAll;
 		string[] zoneIds = {ZoneID};
 		Ads.Configure (AppID, appOptions, zoneIds);
-		onRewardGranted = delegate (string arg1, bool arg2, string arg3, int arg4) {
+		onRewardGranted = delegate (string reward_name, bool success, string reward_name_ios, int amount) {
 			isAlreadyOpenAD = false;
-			if (arg2)
+			if (success)
 			{
 				GameManager.Get().tplayer.lastFreeFebricBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().Ticks.ToString();
 				

@@ -197,14 +197,14 @@ public class Scene_Basket : Scene_Base
             if (som.state == OneBasketSom.STATE.RECOVER)
             {
                 float deltaTime = one.GetDeltaRecoverTimr();
-                float leftTime = GameManager.Get().basketSceneTime;
-                if ((deltaTime - leftTime) < 0)
+                float timeAway = GameManager.Get().basketSceneTime;
+                if ((deltaTime - timeAway) < 0)
                 {
                     som.BeginWorking();
                 }
                 else
                 {
-                    som.SetRecoverTime(deltaTime - leftTime);
+                    som.SetRecoverTime(deltaTime - timeAway);
                 }
             }
             else
@@ -364,7 +364,7 @@ public class Scene_Basket : Scene_Base
             SortSomList();
 
             //listSom에서 하나씩 뺀다
-            OneBasketSom one = PopSomFromList();
+            OneBasketSom one = GetSomFromList();
             if (listSom.Count <= 1)
             {
                 isEnd = true;
@@ -373,7 +373,7 @@ public class Scene_Basket : Scene_Base
             {
                 for (int i = 1; i < listSom.Count;)
                 {
-                    OneBasketSom two = PopSomFromList(i);
+                    OneBasketSom two = GetSomFromList(i);
                     if (two == null)
                     {
                         isEnd = true;
@@ -423,7 +423,7 @@ public class Scene_Basket : Scene_Base
         );
     }
 
-    OneBasketSom PopSomFromList(int _index = -1)
+    OneBasketSom GetSomFromList(int _index = -1)
     {
         if (_index == listSom.Count)
         {
@@ -488,13 +488,13 @@ public class Scene_Basket : Scene_Base
     //메인씬에 없는 동안 와플 생겼는지 검사 
     void CheckPlayOtherSceneTime()
     {
-        float leftTime = 0;
+        float timeAway = 0;
 
         float createSomTime = GetCreateSomTime();
-        leftTime = GameManager.Get().treeSceneTime;
-        if (leftTime > createSomTime)
+        timeAway = GameManager.Get().treeSceneTime;
+        if (timeAway > createSomTime)
         {
-            int more_som = Mathf.Min((int)(leftTime / createSomTime), som_amount);
+            int more_som = Mathf.Min((int)(timeAway / createSomTime), som_amount);
             obj_madeSom.SetActive(true);
             label_madeSom.text = more_som.ToString();
         }

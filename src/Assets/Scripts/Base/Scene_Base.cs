@@ -88,7 +88,7 @@ public class Scene_Base : MonoBehaviour, EventListener {
             }
 
             TimeSpan ts = now - loadTime;
-            double saveTicks = ts.TotalSeconds;
+            double awaySeconds = ts.TotalSeconds;
             if (GameManager.Get().isFromIntro)
             {
                 //자동 생성 
@@ -101,11 +101,11 @@ public class Scene_Base : MonoBehaviour, EventListener {
                     PlayerPrefs.SetString("PAUSE_TIME", now.Ticks.ToString());
                     //1. 나무에 있는 숨겨진 알
                     float saveSec = 0;
-                    Shop_info sih = GameManager.Get().shopInfo.Find(obj => obj.KEY == "TREELEVEL" && obj.LEVEL == GameManager.Get().tplayer.treelevel);
-                    int tleaf = (int)sih.VALUE;
-                    Shop_info si = GameManager.Get().shopInfo.Find(obj => obj.KEY == "MAKESOM" && obj.LEVEL == GameManager.Get().tplayer.makesom);
-                    float leafMakeSecond = si.VALUE;
-                    saveSec = (float)saveTicks;
+                    Shop_info treeLevelInfo = GameManager.Get().shopInfo.Find(obj => obj.KEY == "TREELEVEL" && obj.LEVEL == GameManager.Get().tplayer.treelevel);
+                    int treeSom = (int)treeLevelInfo.VALUE;
+                    Shop_info makeSomInfo = GameManager.Get().shopInfo.Find(obj => obj.KEY == "MAKESOM" && obj.LEVEL == GameManager.Get().tplayer.makesom);
+                    float somMakeSecond = makeSomInfo.VALUE;
+                    saveSec = (float)awaySeconds;
                     if (saveSec < 40)
                     {
                         //최소치임으로 리턴
@@ -113,15 +113,15 @@ public class Scene_Base : MonoBehaviour, EventListener {
                     }
 
                     int newSom = 0;
-                    if (saveSec > leafMakeSecond)
+                    if (saveSec > somMakeSecond)
                     {
-                        newSom = Mathf.Min((int)(saveSec/leafMakeSecond),(tleaf - GameManager.Get().tplayer.treeSomCount));   
+                        newSom = Mathf.Min((int)(saveSec/somMakeSecond),(treeSom - GameManager.Get().tplayer.treeSomCount));   
                     }
 
                     if (SceneManager.GetActiveScene().name != "Scene_Tree")
                     {
                         GameManager.Get().tplayer.treeSomCount += newSom;
-                        GameManager.Get().tplayer.treeSomCount = Mathf.Min(tleaf, GameManager.Get().tplayer.treeSomCount);
+                        GameManager.Get().tplayer.treeSomCount = Mathf.Min(treeSom, GameManager.Get().tplayer.treeSomCount);
                     }
 
                     if (SceneManager.GetActiveScene().name == "Scene_Tree")
@@ -145,27 +145,27 @@ public class Scene_Base : MonoBehaviour, EventListener {
                         if (tbs.state == OneBasketSom.STATE.WORKING)
                         {
                             //숨겨진 시간
-                            float poopTic = tbs.GetPoopTime(true);
-                            float poofOffTic = tbs.GetPoopOffTime();
-                            double calcTic = poofOffTic<saveTicks ? poofOffTic : saveTicks;
-                            if (calcTic < 1)
+                            float poopSeconds = tbs.GetPoopTime(true);
+                            float poopOffSeconds = tbs.GetPoopOffTime();
+                            double countedSeconds = poopOffSeconds<awaySeconds ? poopOffSeconds : awaySeconds;
+                            if (countedSeconds < 1)
                             {
                                 continue;
                             }
                             //몇개나 생성될 수 있을까.. 생성값은 포유되지 않는다..
-                            int newPoopCnt = (int)(calcTic / poopTic);
+                            int newPoopCnt = (int)(countedSeconds / poopSeconds);
                             baksetSomPoopGold += newPoopCnt * tbs.GetPoopGold();
                         }
                         else if (tbs.state == OneBasketSom.STATE.RECOVER)
                         {
                             //숨겨진 시간
-                            if (tbs.GetDeltaRecoverTimr() < saveTicks)
+                            if (tbs.GetDeltaRecoverTimr() < awaySeconds)
                             {
                                 tbs.state = OneBasketSom.STATE.WORKING;
                             }
                             else
                             {
-                                float deltaTime = tbs.GetDeltaRecoverTimr() - (float)saveTicks;
+                                float deltaTime = tbs.GetDeltaRecoverTimr() - (float)awaySeconds;
                                 tbs.SetDeltaRecoverTime(deltaTime);
                             }
                         }

@@ -23,12 +23,12 @@ public class Panel_Harvest : Shop_Base {
 	public Cell_Shop_OneItem[] items = new Cell_Shop_OneItem[6];
 	void FixedUpdate()
 	{
-		DateTime now = new DateTime (long.Parse (GameManager.Get ().lastNutrientTime));
-		DateTime today = UnbiasedTime.Instance.Now().ToLocalTime();
+		DateTime nutrientEnd = new DateTime (long.Parse (GameManager.Get ().lastNutrientTime));
+		DateTime now = UnbiasedTime.Instance.Now().ToLocalTime();
 
 		double leftTime = 0;
-		now = now.AddMinutes (10);
-		TimeSpan span = now - today;
+		nutrientEnd = nutrientEnd.AddMinutes (10);
+		TimeSpan span = nutrientEnd - now;
 		if(span.TotalSeconds > 0)
 		{
 			leftTime = span.TotalSeconds;
@@ -48,22 +48,22 @@ public class Panel_Harvest : Shop_Base {
 				label_ApplyTime.text = string.Format ("0:{0:00}", seconds);
 		}
 		
-		DateTime now1 = new DateTime (long.Parse (GameManager.Get ().lastNutrientX4Time));
-		double leftTime1 = 0;
-		now1 = now1.AddMinutes (10);
-		TimeSpan span1 = now1 - today;
-		if(span1.TotalSeconds > 0)
+		DateTime nutrientX4End = new DateTime (long.Parse (GameManager.Get ().lastNutrientX4Time));
+		double leftTimeX4 = 0;
+		nutrientX4End = nutrientX4End.AddMinutes (10);
+		TimeSpan spanX4 = nutrientX4End - now;
+		if(spanX4.TotalSeconds > 0)
 		{
-			leftTime1 = span1.TotalSeconds;
+			leftTimeX4 = spanX4.TotalSeconds;
 		}		
 		
-		obj_nutrientX4Buy.SetActive (span1.TotalSeconds < 0);
-		obj_applyX4.SetActive (span1.TotalSeconds > 0);
+		obj_nutrientX4Buy.SetActive (spanX4.TotalSeconds < 0);
+		obj_applyX4.SetActive (spanX4.TotalSeconds > 0);
 		
-		if (leftTime1 > 0) {
-			leftTime1 -= Time.deltaTime;
-			int minutes = (int)(leftTime1 / 60);
-			int seconds = (int)(leftTime1 % 60);		
+		if (leftTimeX4 > 0) {
+			leftTimeX4 -= Time.deltaTime;
+			int minutes = (int)(leftTimeX4 / 60);
+			int seconds = (int)(leftTimeX4 % 60);		
 			
 			if(minutes > 0)
 				label_ApplyTimeX4.text = string.Format (minutes + ":{0:00}", seconds);
@@ -165,13 +165,13 @@ public class Panel_Harvest : Shop_Base {
 	public void BuyProduct(string _str)
 	{
 		long iMyGold = GameManager.Get().tplayer.MyGold;
-		long iMyPoint = GameManager.Get().tplayer.MyLeaf;
+		long iMyLeaf = GameManager.Get().tplayer.MyLeaf;
 		if (_str == "FasterSom") 
 		{
 			Shop_info info = GetShopInfo("MAKESOM", GameManager.Get().tplayer.makesom+1);
 			long price = long.Parse(info.PRICE);
 
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{				
 				if(info.UNIT == "GOLD")
@@ -197,7 +197,7 @@ public class Panel_Harvest : Shop_Base {
 			Shop_info info = GetShopInfo("AUTOMERGE", GameManager.Get().tplayer.automerge+1);
 			long price = long.Parse(info.PRICE);
 			
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{		
 				if(info.UNIT == "GOLD")
@@ -223,7 +223,7 @@ public class Panel_Harvest : Shop_Base {
 			Shop_info info = GetShopInfo("TREELEVEL", GameManager.Get().tplayer.treelevel+1);
 			long price = long.Parse(info.PRICE);
 			
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{		
 				if(info.UNIT == "GOLD")
@@ -253,7 +253,7 @@ public class Panel_Harvest : Shop_Base {
 			Shop_info info = GetShopInfo("BASKETCAP", GameManager.Get().tplayer.basketcap+1);
 			long price = long.Parse(info.PRICE);
 			
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{		
 				if(info.UNIT == "GOLD")
@@ -279,7 +279,7 @@ public class Panel_Harvest : Shop_Base {
 			Shop_info info = GetShopInfo("POOPSPEED", GameManager.Get().tplayer.poopspeed+1);
 			long price = long.Parse(info.PRICE);
 			
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{		
 				if(info.UNIT == "GOLD")
@@ -305,7 +305,7 @@ public class Panel_Harvest : Shop_Base {
 			Shop_info info = GetShopInfo("POOPOFFTIME", GameManager.Get().tplayer.poopofftime+1);
 			long price = long.Parse(info.PRICE);
 			
-			long my = info.UNIT == "GOLD" ? iMyGold:iMyPoint;
+			long my = info.UNIT == "GOLD" ? iMyGold:iMyLeaf;
 			if(price <= my)
 			{		
 				if(info.UNIT == "GOLD")
@@ -328,11 +328,11 @@ public class Panel_Harvest : Shop_Base {
 		} 
 		else if (_str == "Nutrient")  //아이템 구입 버튼
 		{
-			DateTime now = new DateTime (long.Parse (GameManager.Get ().lastNutrientX4Time));
-			DateTime today = UnbiasedTime.Instance.Now().ToLocalTime();
+			DateTime nutrientX4End = new DateTime (long.Parse (GameManager.Get ().lastNutrientX4Time));
+			DateTime now = UnbiasedTime.Instance.Now().ToLocalTime();
 			
-			now = now.AddMinutes (10);
-			TimeSpan span = now - today;
+			nutrientX4End = nutrientX4End.AddMinutes (10);
+			TimeSpan span = nutrientX4End - now;
 			if(span.TotalSeconds > 0)
 			{
 				AudioController.Play ("se_btn_error");
@@ -340,7 +340,7 @@ public class Panel_Harvest : Shop_Base {
 			}		
 			
 			long price = 1;
-			if(price <= iMyPoint)
+			if(price <= iMyLeaf)
 			{		
 				GameManager.Get().tplayer.SubLeaf(price);
 
@@ -361,11 +361,11 @@ public class Panel_Harvest : Shop_Base {
 		}
 		else if (_str == "NutrientX4")  //아이템 구입 버튼
 		{
-			DateTime now = new DateTime (long.Parse (GameManager.Get ().lastNutrientTime));
-			DateTime today = UnbiasedTime.Instance.Now().ToLocalTime();
+			DateTime nutrientEnd = new DateTime (long.Parse (GameManager.Get ().lastNutrientTime));
+			DateTime now = UnbiasedTime.Instance.Now().ToLocalTime();
 			
-			now = now.AddMinutes (10);
-			TimeSpan span = now - today;
+			nutrientEnd = nutrientEnd.AddMinutes (10);
+			TimeSpan span = nutrientEnd - now;
 			if(span.TotalSeconds > 0)
 			{
 				AudioController.Play ("se_btn_error");
@@ -373,7 +373,7 @@ public class Panel_Harvest : Shop_Base {
 			}		
 			
 			long price = 5;
-			if(price <= iMyPoint)
+			if(price <= iMyLeaf)
 			{		
 				GameManager.Get().tplayer.SubLeaf(price);
 

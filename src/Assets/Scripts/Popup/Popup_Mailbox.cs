@@ -109,12 +109,12 @@ public class Popup_Mailbox : Popup_Base {
 				som.GiftBoxRewardResult result = Utility.GetExtensible<som.GiftBoxRewardResult>(recvPkt);
 				if(result.status == som.STATUS.OK)
 				{					
-					som.TGiftBox now = GotReward.Find (obj => obj.id == result.id);
-					if (now == null) {
+					som.TGiftBox alreadyGot = GotReward.Find (obj => obj.id == result.id);
+					if (alreadyGot == null) {
 						som.TGiftBox mailbox = mailbox_list.Find (obj => obj.id == result.id);
 						GotReward.Add (mailbox);
-						Cell_OneMailbox[] tmpStuff = listView.m_scItemList.GetComponentsInChildren<Cell_OneMailbox> ();
-						foreach (Cell_OneMailbox cell_reward in tmpStuff) {
+						Cell_OneMailbox[] cells = listView.m_scItemList.GetComponentsInChildren<Cell_OneMailbox> ();
+						foreach (Cell_OneMailbox cell_reward in cells) {
 							if (cell_reward.baseInfo.id == result.id) {
 								cell_reward.obj_disable.SetActive (true);
 								MakeRewards (mailbox.rewardType, mailbox.rewardAmount, cell_reward.label_content.gameObject);

@@ -366,10 +366,10 @@ public class Popup_Rank : Popup_Base
             int total = waveRanking.Count;
             if( (_index + 1) == total)
             {
-                int currentPageNum_wave = total / itemPerPage + 1;
-                if (currentPageNum_wave > CurrentPageNum_wave)
+                int nextPage = total / itemPerPage + 1;
+                if (nextPage > CurrentPageNum_wave)
                 {
-                    CurrentPageNum_wave = currentPageNum_wave;
+                    CurrentPageNum_wave = nextPage;
                     RequestNextPage();
                 }
             }
@@ -396,8 +396,8 @@ public class Popup_Rank : Popup_Base
 
             if (iter.rank >= 10000)
             {
-                float exp_percent = ((float)iter.rank / (float)waveTotal) * 100.0f;
-                prefab.label_rank.text = string.Format("{0:0.0}%", exp_percent);
+                float rank_percent = ((float)iter.rank / (float)waveTotal) * 100.0f;
+                prefab.label_rank.text = string.Format("{0:0.0}%", rank_percent);
             }
             else
             {
@@ -433,10 +433,10 @@ public class Popup_Rank : Popup_Base
             int total = madeRanking.Count;
             if ((_index + 1) == total)
             {
-                int _currentPageNum_made = total / itemPerPage + 1;
-                if (_currentPageNum_made > CurrentPageNum_made)
+                int nextPage = total / itemPerPage + 1;
+                if (nextPage > CurrentPageNum_made)
                 {
-                    CurrentPageNum_made = _currentPageNum_made;
+                    CurrentPageNum_made = nextPage;
                     RequestNextPage();
                 }
             }
@@ -463,8 +463,8 @@ public class Popup_Rank : Popup_Base
 
             if (iter.rank >= 10000)
             {
-                float exp_percent = ((float)iter.rank / (float)madeTotal) * 100.0f;
-                prefab.label_rank.text = string.Format("{0:0.0}%", exp_percent);
+                float rank_percent = ((float)iter.rank / (float)madeTotal) * 100.0f;
+                prefab.label_rank.text = string.Format("{0:0.0}%", rank_percent);
             }
             else
             {
@@ -519,8 +519,8 @@ public class Popup_Rank : Popup_Base
 
             if (iter.rank >= 10000)
             {
-                float exp_percent = ((float)iter.rank / (float)waveTotal) * 100.0f;
-                prefab.label_rank.text = string.Format("{0:0.0}%", exp_percent);
+                float rank_percent = ((float)iter.rank / (float)waveTotal) * 100.0f;
+                prefab.label_rank.text = string.Format("{0:0.0}%", rank_percent);
             }
             else
             {
@@ -574,8 +574,8 @@ public class Popup_Rank : Popup_Base
 
             if (iter.rank >= 10000)
             {
-                float exp_percent = ((float)iter.rank / (float)madeTotal) * 100.0f;
-                prefab.label_rank.text = string.Format("{0:0.0}%", exp_percent);
+                float rank_percent = ((float)iter.rank / (float)madeTotal) * 100.0f;
+                prefab.label_rank.text = string.Format("{0:0.0}%", rank_percent);
             }
             else
             {

@@ -43,14 +43,14 @@ public class Panel_Box : MonoBehaviour
     void Start()
     {       
         RefreshTime();
-        AppOptions AppOptions = new AppOptions();
-        AppOptions.AdOrientation = AdOrientationType.AdColonyOrientationAll;
+        AppOptions appOptions = new AppOptions();
+        appOptions.AdOrientation = AdOrientationType.AdColonyOrientationAll;
         string[] ZoneIds = { ZoneID };
-        Ads.Configure(AppID, AppOptions, ZoneIds);
+        Ads.Configure(AppID, appOptions, ZoneIds);
 
-        onRewardGranted = (string arg1, bool arg2, string arg3, int arg4) =>
+        onRewardGranted = (string reward_name, bool success, string reward_name_ios, int amount) =>
         {
-            if (arg2)
+            if (success)
             {
                 GameManager.Get().tplayer.lastFreePaperBoxTime = UnbiasedTime.Instance.Now().ToLocalTime().Ticks.ToString();
                 GameManager.Get().tplayer.FreeAdCount++;

@@ -45,41 +45,41 @@ public class ObjectPoolMrg : MonoBehaviour
 	void CreatObject(TYPE _type, int _max = 1) 
 	{
 		GameObject original = null;
-		string tag	= null;
+		string poolTag	= null;
 		if(_type == TYPE.COIN)
 		{
 			original = obj_coin;
-			tag = "Coin";
+			poolTag = "Coin";
 		}
 		else if(_type == TYPE.HEART)
 		{
 			original = obj_heart;
-			tag = "Heart";
+			poolTag = "Heart";
 		}
 		else if(_type == TYPE.LEAF)
 		{
 			original = obj_leaf;
-			tag = "Leaf";
+			poolTag = "Leaf";
 		}
 		else if(_type == TYPE.BRICK)
 		{
 			original = obj_brick;
-			tag = "Brick";
+			poolTag = "Brick";
 		}
 		else if(_type == TYPE.BIRD)
 		{
 			original = obj_madbird;
-			tag = "madbird";
+			poolTag = "madbird";
 		}
 		else if(_type == TYPE.PLANE)
 		{
 			original = obj_paperplane;
-			tag = "paperair";
+			poolTag = "paperair";
 		}
 		else if(_type == TYPE.SOM)
 		{
 			original = obj_som;
-			tag = "bonus_som";
+			poolTag = "bonus_som";
 		}
 		
 		for(int i = 0; i < _max; i++)
@@ -88,7 +88,7 @@ public class ObjectPoolMrg : MonoBehaviour
 			obj.transform.parent		= transform;
 			obj.transform.localScale	= Vector3.one;
 			obj.transform.localPosition	= Vector3.zero;
-			obj.tag						= tag;
+			obj.tag						= poolTag;
 			
 			if(_type == TYPE.BRICK)
 			{

@@ -39,8 +39,8 @@ public class OneSomExploer : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		Shop_info knockBackEnemiesInfo = GameManager.Get().shopInfo.Find(obj => obj.KEY == "REDUCEBLOCKDAMAGE" && obj.LEVEL ==  GameManager.Get().tplayer.reduceblockdamage);
-		reduceBlockDamage = knockBackEnemiesInfo.VALUE;
+		Shop_info reduceBlockInfo = GameManager.Get().shopInfo.Find(obj => obj.KEY == "REDUCEBLOCKDAMAGE" && obj.LEVEL ==  GameManager.Get().tplayer.reduceblockdamage);
+		reduceBlockDamage = reduceBlockInfo.VALUE;
 		
 		Shop_info reduceBirdInfo = GameManager.Get().shopInfo.Find(obj => obj.KEY == "REDUCEBIRDDAMAGE" && obj.LEVEL ==  GameManager.Get().tplayer.reducebirddamage);
 		reduceBirdDamage = reduceBirdInfo.VALUE;
@@ -299,9 +299,9 @@ public class OneSomExploer : MonoBehaviour
 		{
 			if(_coll.gameObject.tag.Equals("Brick"))
 			{
-				int hp = _coll.gameObject.GetComponent<Cell_Brick>().damage - 
+				int damage = _coll.gameObject.GetComponent<Cell_Brick>().damage - 
 				(int)(_coll.gameObject.GetComponent<Cell_Brick>().damage * reduceBlockDamage);
-				CurrentHP -= hp;
+				CurrentHP -= damage;
 				this.velocity = this.gravity;
 				
 				AudioController.Play("se_damage");
